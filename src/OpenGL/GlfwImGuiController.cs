@@ -1,0 +1,604 @@
+using System;
+using System.Numerics;
+using System.Runtime.InteropServices;
+using ImGuiNET;
+using Silk.NET.GLFW;
+using Silk.NET.OpenGL;
+using Cursor = Silk.NET.GLFW.Cursor;
+using Monitor = Silk.NET.GLFW.Monitor;
+using TextureTarget = Silk.NET.OpenGL.TextureTarget;
+
+namespace Akytos.OpenGL
+{
+    internal partial class GlfwImGuiController : IImGuiWindowController
+    {
+        /// <summary>
+        /// Every delegate passed to GLFW or turned into an ImGui function pointer is kept in a
+        /// field. Native code holds only the raw pointer, so without these references the garbage
+        /// collector could free a delegate that is still being called.
+        /// </summary>
+        private readonly GlfwCallbacks.CharCallback charCallback;
+        private readonly Platform_CreateWindow createWindow;
+        private readonly Platform_DestroyWindow destroyWindow;
+        private readonly Platform_GetWindowFocus getWindowFocus;
+        private readonly Platform_GetWindowMinimized getWindowMinimized;
+        private readonly Platform_GetWindowPos getWindowPos;
+        private readonly Platform_GetWindowSize getWindowSize;
+        private readonly Glfw glfw;
+        private readonly GlfwCallbacks.KeyCallback keyCallback;
+        private readonly GlfwCallbacks.MonitorCallback monitorCallback;
+        private readonly GlfwCallbacks.MouseButtonCallback mouseButtonCallback;
+        private readonly RenderWindow renderWindow;
+        private readonly GlfwCallbacks.ScrollCallback scrollCallback;
+        private readonly Platform_SetWindowFocus setWindowFocus;
+        private readonly Platform_SetWindowPos setWindowPos;
+        private readonly Platform_SetWindowSize setWindowSize;
+        private readonly Platform_SetWindowTitle setWindowTitle;
+        private readonly Platform_ShowWindow showWindow;
+        private readonly SwapBuffers swapBuffers;
+        private readonly GlfwCallbacks.WindowCloseCallback windowCloseCallback;
+        private readonly GlfwCallbacks.WindowPosCallback windowPosCallback;
+        private readonly GlfwCallbacks.WindowSizeCallback windowSizeCallback;
+        private GlfwClientApi clientApi;
+        private GlfwCallbacks.CursorPosCallback cursorPositionCallback;
+        private bool installCallbacks;
+        private bool installedCallbacks;
+
+        private unsafe Cursor*[] mouseCursors;
+        private bool[] mouseJustPressed;
+        private GlfwCallbacks.CharCallback prevUserCallbackChar;
+        private GlfwCallbacks.CursorPosCallback prevUserCallbackCursorPos;
+        private GlfwCallbacks.KeyCallback prevUserCallbackKey;
+        private GlfwCallbacks.MonitorCallback prevUserCallbackMonitor;
+        private GlfwCallbacks.MouseButtonCallback prevUserCallbackMouseButton;
+        private GlfwCallbacks.ScrollCallback prevUserCallbackScroll;
+        private double time;
+        private bool wantUpdateMonitors;
+        private unsafe WindowHandle* window;
+
+        /// <summary>
+        /// Each method-group conversion is done once here. Registration, restoring and
+        /// function-pointer creation then all use these same delegate instances.
+        /// </summary>
+        public unsafe GlfwImGuiController()
+        {
+            glfw = Glfw.GetApi();
+            monitorCallback = MonitorCallback;
+            charCallback = CharCallback;
+            keyCallback = KeyCallback;
+            cursorPositionCallback = CursorPositionCallback;
+            scrollCallback = ScrollCallback;
+            mouseButtonCallback = MouseButtonCallback;
+            windowCloseCallback = WindowCloseCallback;
+            windowPosCallback = WindowPosCallback;
+            windowSizeCallback = WindowSizeCallback;
+            createWindow = CreateWindow;
+            destroyWindow = DestroyWindow;
+            showWindow = ShowWindow;
+            setWindowPos = SetWindowPos;
+            setWindowFocus = SetWindowFocus;
+            getWindowPos = GetWindowPos;
+            setWindowSize = SetWindowSize;
+            getWindowSize = GetWindowSize;
+            getWindowFocus = GetWindowFocus;
+            getWindowMinimized = GetWindowMinimized;
+            setWindowTitle = SetWindowTitle;
+            renderWindow = RenderWindow;
+            swapBuffers = this.SwapBuffers;
+        }
+
+        /// <summary>
+        /// Expects Initialize to have run first, because mouseCursors is created there. The
+        /// previously installed user callbacks are put back on the main window.
+        /// </summary>
+        public unsafe void Shutdown()
+        {
+            ShutdownPlatformInterface();
+            if (installedCallbacks)
+            {
+                glfw.SetMouseButtonCallback(window, prevUserCallbackMouseButton);
+                glfw.SetScrollCallback(window, prevUserCallbackScroll);
+                glfw.SetKeyCallback(window, prevUserCallbackKey);
+                glfw.SetCharCallback(window, prevUserCallbackChar);
+                installedCallbacks = false;
+            }
+
+            for (var i = 0; i < 9; i++)
+            {
+                glfw.DestroyCursor(mouseCursors[i]);
+                mouseCursors[i] = null;
+            }
+
+            // With the client API reset, RenderWindow and SwapBuffers no longer touch OpenGL
+            // contexts.
+            clientApi = GlfwClientApi.Unknown;
+        }
+
+        private static void ShutdownPlatformInterface()
+        {
+        }
+
+        /// <summary>
+        /// The ViewportsEnable config flag must already be set when this runs. Otherwise the
+        /// platform callbacks for extra windows are never installed.
+        /// </summary>
+        public unsafe void Initialize(WindowHandle* window, bool installCallbacks, GlfwClientApi clientApi)
+        {
+            mouseJustPressed = new bool[5];
+            this.installCallbacks = installCallbacks;
+            this.window = window;
+            time = 0.0;
+
+
+            var io = ImGui.GetIO();
+            io.BackendFlags |= ImGuiBackendFlags.HasMouseCursors;
+            io.BackendFlags |= ImGuiBackendFlags.HasSetMousePos;
+            io.BackendFlags |= ImGuiBackendFlags.PlatformHasViewports;
+            io.BackendFlags |= ImGuiBackendFlags.RendererHasViewports;
+
+            io.Fonts.AddFontDefault();
+
+            // ImGui's navigation and shortcut keys map to GLFW key codes. KeyCallback uses those
+            // same codes to index io.KeysDown.
+            io.KeyMap[(int) ImGuiKey.Tab] = (int) Keys.Tab;
+            io.KeyMap[(int) ImGuiKey.LeftArrow] = (int) Keys.Left;
+            io.KeyMap[(int) ImGuiKey.RightArrow] = (int) Keys.Right;
+            io.KeyMap[(int) ImGuiKey.UpArrow] = (int) Keys.Up;
+            io.KeyMap[(int) ImGuiKey.DownArrow] = (int) Keys.Down;
+            io.KeyMap[(int) ImGuiKey.PageUp] = (int) Keys.PageUp;
+            io.KeyMap[(int) ImGuiKey.PageDown] = (int) Keys.PageDown;
+            io.KeyMap[(int) ImGuiKey.Home] = (int) Keys.Home;
+            io.KeyMap[(int) ImGuiKey.End] = (int) Keys.End;
+            io.KeyMap[(int) ImGuiKey.Insert] = (int) Keys.Insert;
+            io.KeyMap[(int) ImGuiKey.Delete] = (int) Keys.Delete;
+            io.KeyMap[(int) ImGuiKey.Backspace] = (int) Keys.Backspace;
+            io.KeyMap[(int) ImGuiKey.Space] = (int) Keys.Space;
+            io.KeyMap[(int) ImGuiKey.Enter] = (int) Keys.Enter;
+            io.KeyMap[(int) ImGuiKey.Escape] = (int) Keys.Escape;
+            io.KeyMap[(int) ImGuiKey.A] = (int) Keys.A;
+            io.KeyMap[(int) ImGuiKey.C] = (int) Keys.C;
+            io.KeyMap[(int) ImGuiKey.V] = (int) Keys.V;
+            io.KeyMap[(int) ImGuiKey.X] = (int) Keys.X;
+            io.KeyMap[(int) ImGuiKey.Y] = (int) Keys.Y;
+            io.KeyMap[(int) ImGuiKey.Z] = (int) Keys.Z;
+
+            // GLFW error reporting is switched off while the cursors are created, so a failed
+            // shape does not reach the application's error handler. The previous handler is
+            // restored right after.
+            var oldCallback = glfw.SetErrorCallback(null);
+            // Nine slots, indexed by ImGuiMouseCursor. UpdateMouseCursor falls back to the Arrow
+            // slot for any slot left null.
+            mouseCursors = new Cursor*[9];
+            mouseCursors[(int) ImGuiMouseCursor.Arrow] =
+                glfw.CreateStandardCursor(CursorShape.Arrow);
+            mouseCursors[(int) ImGuiMouseCursor.TextInput] =
+                glfw.CreateStandardCursor(CursorShape.IBeam);
+            mouseCursors[(int) ImGuiMouseCursor.ResizeNS] =
+                glfw.CreateStandardCursor(CursorShape.VResize);
+            mouseCursors[(int) ImGuiMouseCursor.ResizeEW] =
+                glfw.CreateStandardCursor(CursorShape.HResize);
+            mouseCursors[(int) ImGuiMouseCursor.Hand] =
+                glfw.CreateStandardCursor(CursorShape.Hand);
+            mouseCursors[(int) ImGuiMouseCursor.ResizeAll] =
+                glfw.CreateStandardCursor(CursorShape.Arrow);
+            mouseCursors[(int) ImGuiMouseCursor.ResizeNESW] =
+                glfw.CreateStandardCursor(CursorShape.Arrow);
+            mouseCursors[(int) ImGuiMouseCursor.ResizeNWSE] =
+                glfw.CreateStandardCursor(CursorShape.Arrow);
+            mouseCursors[(int) ImGuiMouseCursor.NotAllowed] =
+                glfw.CreateStandardCursor(CursorShape.Arrow);
+            glfw.SetErrorCallback(oldCallback);
+
+            // The previous callbacks are cleared, so when installCallbacks is false nothing stale
+            // is chained or restored.
+            prevUserCallbackMouseButton = null;
+            prevUserCallbackScroll = null;
+            prevUserCallbackCursorPos = null;
+            prevUserCallbackKey = null;
+            prevUserCallbackChar = null;
+            prevUserCallbackMonitor = null;
+            if (installCallbacks)
+            {
+                installedCallbacks = true;
+                prevUserCallbackMouseButton = glfw.SetMouseButtonCallback(this.window, mouseButtonCallback);
+                prevUserCallbackScroll = glfw.SetScrollCallback(this.window, scrollCallback);
+                prevUserCallbackCursorPos = glfw.SetCursorPosCallback(this.window, cursorPositionCallback);
+                prevUserCallbackKey = glfw.SetKeyCallback(this.window, keyCallback);
+                prevUserCallbackChar = glfw.SetCharCallback(this.window, charCallback);
+                prevUserCallbackMonitor = glfw.SetMonitorCallback(monitorCallback);
+            }
+
+            UpdateMonitors();
+            // The monitor callback is registered whether or not installCallbacks is set.
+            glfw.SetMonitorCallback(monitorCallback);
+
+            var mainViewport = ImGui.GetMainViewport();
+            mainViewport.PlatformHandle = (IntPtr) this.window;
+            if ((io.ConfigFlags & ImGuiConfigFlags.ViewportsEnable) != 0)
+            {
+                InitPlatformInterface();
+            }
+
+            // The client API is stored last. CreateWindow, RenderWindow and SwapBuffers all read
+            // it to decide whether to share and switch OpenGL contexts.
+            this.clientApi = clientApi;
+        }
+
+        /// <summary>
+        /// Applies ImGui's requested cursor to every viewport window. It leaves the cursor alone
+        /// when cursor changes are turned off or the cursor is disabled, as when it is captured.
+        /// </summary>
+        private unsafe void UpdateMouseCursor()
+        {
+            var io = ImGui.GetIO();
+            if ((io.ConfigFlags & ImGuiConfigFlags.NoMouseCursorChange) != 0
+                || glfw.GetInputMode(window, CursorStateAttribute.Cursor) == (int) CursorModeValue.CursorDisabled)
+            {
+                return;
+            }
+
+            var imGuiCursor = ImGui.GetMouseCursor();
+
+            var platformIo = ImGui.GetPlatformIO();
+
+            for (var i = 0; i < platformIo.Viewports.Size; i++)
+            {
+                var windowHandle = (WindowHandle*) platformIo.Viewports[i].PlatformHandle;
+
+                // When ImGui draws its own cursor, or asks for none, the system cursor is hidden
+                // so two cursors are not shown.
+                if (imGuiCursor == ImGuiMouseCursor.None || io.MouseDrawCursor)
+                {
+                    glfw.SetInputMode(windowHandle, CursorStateAttribute.Cursor, CursorModeValue.CursorHidden);
+                }
+                else
+                {
+                    glfw.SetCursor(windowHandle, mouseCursors[(int) imGuiCursor] != null
+                        ? mouseCursors[(int) imGuiCursor]
+                        : mouseCursors[(int) ImGuiMouseCursor.Arrow]);
+                    glfw.SetInputMode(windowHandle, CursorStateAttribute.Cursor, CursorModeValue.CursorNormal);
+                }
+            }
+        }
+
+        private unsafe void InitPlatformInterface()
+        {
+            var platformIo = ImGui.GetPlatformIO();
+            platformIo.Platform_CreateWindow = Marshal.GetFunctionPointerForDelegate(createWindow);
+            platformIo.Platform_DestroyWindow = Marshal.GetFunctionPointerForDelegate(destroyWindow);
+            platformIo.Platform_ShowWindow = Marshal.GetFunctionPointerForDelegate(showWindow);
+            platformIo.Platform_SetWindowPos = Marshal.GetFunctionPointerForDelegate(setWindowPos);
+            platformIo.Platform_SetWindowSize = Marshal.GetFunctionPointerForDelegate(setWindowSize);
+            platformIo.Platform_SetWindowFocus = Marshal.GetFunctionPointerForDelegate(setWindowFocus);
+            platformIo.Platform_GetWindowFocus = Marshal.GetFunctionPointerForDelegate(getWindowFocus);
+            platformIo.Platform_GetWindowMinimized = Marshal.GetFunctionPointerForDelegate(getWindowMinimized);
+            platformIo.Platform_SetWindowTitle = Marshal.GetFunctionPointerForDelegate(setWindowTitle);
+            platformIo.Platform_RenderWindow = Marshal.GetFunctionPointerForDelegate(renderWindow);
+            platformIo.Platform_SwapBuffers = Marshal.GetFunctionPointerForDelegate(swapBuffers);
+            ImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowPos(platformIo.NativePtr,
+                Marshal.GetFunctionPointerForDelegate(getWindowPos));
+            ImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowSize(platformIo.NativePtr,
+                Marshal.GetFunctionPointerForDelegate(getWindowSize));
+
+            var mainViewport = ImGui.GetMainViewport();
+            // WindowOwned is false because the main window belongs to the application.
+            // DestroyWindow then clears the viewport's pointers without destroying that window. -1
+            // means no frame has been recorded yet.
+            var data = new ImGuiViewportDataGlfw
+            {
+                Window = window,
+                WindowOwned = false,
+                IgnoreWindowPosEventFrame = -1,
+                IgnoreWindowSizeEventFrame = -1
+            };
+            // The GCHandle keeps the boxed data reachable while ImGui holds only its IntPtr.
+            var pointer = GCHandle.ToIntPtr(GCHandle.Alloc(data));
+            mainViewport.PlatformUserData = pointer;
+            mainViewport.PlatformHandle = (IntPtr) window;
+        }
+
+        /// <summary>
+        /// Called by ImGui for each viewport that moves outside the main window.
+        /// </summary>
+        private unsafe void CreateWindow(ImGuiViewportPtr viewport)
+        {
+            var data = default(ImGuiViewportDataGlfw);
+
+            // New windows start hidden and unfocused so they do not take focus. ImGui shows them
+            // later through ShowWindow.
+            glfw.WindowHint(WindowHintBool.Visible, false);
+            glfw.WindowHint(WindowHintBool.Focused, false);
+            glfw.WindowHint(WindowHintBool.FocusOnShow, false);
+            glfw.WindowHint(WindowHintBool.Decorated, (viewport.Flags & ImGuiViewportFlags.NoDecoration) == 0);
+            glfw.WindowHint(WindowHintBool.Floating, (viewport.Flags & ImGuiViewportFlags.TopMost) != 0);
+            // Under OpenGL the new context shares objects with the main window's context, so its
+            // textures and buffers can be drawn in the new window.
+            var shareWindow = clientApi == GlfwClientApi.OpenGL ? window : null;
+            // Sizes are truncated, so 640.7 x 480.2 becomes 640 x 480.
+            data.Window = glfw.CreateWindow((int) viewport.Size.X, (int) viewport.Size.Y, "No Title Yet", null,
+                shareWindow);
+            data.WindowOwned = true;
+            viewport.PlatformHandle = (IntPtr) data.Window;
+            data.IgnoreWindowPosEventFrame = -1;
+            data.IgnoreWindowSizeEventFrame = -1;
+            var pointer = GCHandle.ToIntPtr(GCHandle.Alloc(data));
+            viewport.PlatformUserData = pointer;
+
+            glfw.SetWindowPos(data.Window, (int) viewport.Pos.X, (int) viewport.Pos.Y);
+
+            glfw.SetMouseButtonCallback(data.Window, mouseButtonCallback);
+            glfw.SetScrollCallback(data.Window, scrollCallback);
+            glfw.SetKeyCallback(data.Window, keyCallback);
+            glfw.SetCharCallback(data.Window, charCallback);
+            glfw.SetWindowCloseCallback(data.Window, windowCloseCallback);
+            glfw.SetWindowPosCallback(data.Window, windowPosCallback);
+            glfw.SetWindowSizeCallback(data.Window, windowSizeCallback);
+            // This leaves the new window's context current. The swap interval of 0 applies to that
+            // context only, so presenting this window does not wait for vertical sync.
+            if (clientApi == GlfwClientApi.OpenGL)
+            {
+                glfw.MakeContextCurrent(data.Window);
+                glfw.SwapInterval(0);
+            }
+        }
+
+        private unsafe void DestroyWindow(ImGuiViewportPtr viewport)
+        {
+            // A viewport without user data is skipped. The same early return guards every platform
+            // callback below.
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            if (data.WindowOwned)
+            {
+                glfw.DestroyWindow(data.Window);
+            }
+
+            data.Window = null;
+            // Both pointers are zeroed, so later callbacks for this viewport return early.
+            viewport.PlatformUserData = viewport.PlatformHandle = IntPtr.Zero;
+        }
+
+        private unsafe void ShowWindow(ImGuiViewportPtr viewport)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            glfw.ShowWindow(data.Window);
+        }
+
+        private unsafe void GetWindowPos(ImGuiViewportPtr viewport, Vector2* outPos)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            var x = 0;
+            var y = 0;
+            glfw.GetWindowPos(data.Window, out x, out y);
+            *outPos = new Vector2(x, y);
+        }
+
+        private unsafe void SetWindowPos(ImGuiViewportPtr viewport, Vector2 pos)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var pointer = viewport.PlatformUserData;
+            var handle = GCHandle.FromIntPtr(pointer);
+            var data = (ImGuiViewportDataGlfw) handle.Target;
+            // Records the frame in which ImGui itself moved the window.
+            data.IgnoreWindowPosEventFrame = ImGui.GetFrameCount();
+            glfw.SetWindowPos(data.Window, (int) pos.X, (int) pos.Y);
+        }
+
+        private unsafe void GetWindowSize(ImGuiViewportPtr viewport, Vector2* outPos)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            var x = 0;
+            var y = 0;
+            glfw.GetWindowSize(data.Window, out x, out y);
+            *outPos = new Vector2(x, y);
+        }
+
+        private unsafe void SetWindowSize(ImGuiViewportPtr viewport, Vector2 size)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            // Records the frame in which ImGui itself resized the window.
+            data.IgnoreWindowSizeEventFrame = ImGui.GetFrameCount();
+            glfw.SetWindowSize(data.Window, (int) size.X, (int) size.Y);
+        }
+
+        private unsafe void SetWindowTitle(ImGuiViewportPtr viewport, IntPtr title)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            // ImGui passes a zero-terminated byte string, so the length is found by scanning for
+            // the terminator.
+            var dataPointer = (byte*) title;
+            var length = 0;
+            while (dataPointer[length] != 0)
+            {
+                length++;
+            }
+
+            // Decoded as ASCII, so any byte above 127 comes out as '?'.
+            glfw.SetWindowTitle(data.Window, System.Text.Encoding.ASCII.GetString(dataPointer, length));
+        }
+
+        private unsafe void SetWindowFocus(ImGuiViewportPtr viewport)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            glfw.FocusWindow(data.Window);
+        }
+
+        private unsafe byte GetWindowFocus(ImGuiViewportPtr viewport)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return 0;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            // GLFW reports the attribute as 1 or 0, which fits in the byte ImGui expects. The same
+            // holds for the minimized check below.
+            return Convert.ToByte(glfw.GetWindowAttrib(data.Window, WindowAttributeGetter.Focused));
+        }
+
+        private unsafe byte GetWindowMinimized(ImGuiViewportPtr viewport)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return 0;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            return Convert.ToByte(glfw.GetWindowAttrib(data.Window, WindowAttributeGetter.Iconified));
+        }
+
+        /// <summary>
+        /// The viewport's context is made current before ImGui's renderer draws into it.
+        /// </summary>
+        public unsafe void RenderWindow(ImGuiViewportPtr viewport, IntPtr renderArgs)
+        {
+            if (viewport.PlatformUserData == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+
+            if (clientApi == GlfwClientApi.OpenGL)
+            {
+                glfw.MakeContextCurrent(data.Window);
+            }
+        }
+
+        public unsafe void SwapBuffers(ImGuiViewportPtr viewport, IntPtr renderArgs)
+        {
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+
+            // The context is made current again because another window's context may have become
+            // current since RenderWindow.
+            if (clientApi == GlfwClientApi.OpenGL)
+            {
+                glfw.MakeContextCurrent(data.Window);
+                glfw.SwapBuffers(data.Window);
+            }
+        }
+
+        private unsafe void MonitorCallback(Monitor* monitor, ConnectedState status)
+        {
+            // Only sets the flag, so the monitor list is rebuilt later rather than inside the GLFW
+            // callback.
+            wantUpdateMonitors = true;
+        }
+
+        private unsafe void CharCallback(WindowHandle* window, uint codePoint)
+        {
+            // The previous character callback is forwarded only for the main window. Characters
+            // typed in extra viewport windows go to ImGui alone.
+            if (prevUserCallbackChar != null && this.window == window)
+            {
+                prevUserCallbackChar(this.window, codePoint);
+            }
+
+            var io = ImGui.GetIO();
+            // Code points above 0xFFFF keep only their low 16 bits, so 0x1F600 becomes 0xF600.
+            io.AddInputCharacter((ushort) codePoint);
+        }
+
+        private unsafe void KeyCallback(WindowHandle* window, Keys key, int scanCode, InputAction state,
+            KeyModifiers mods)
+        {
+            // The previous key callback always receives the main window handle, whichever window
+            // produced the event.
+            prevUserCallbackKey?.Invoke(this.window, key, scanCode, state, mods);
+            var io = ImGui.GetIO();
+            // Repeat events leave KeysDown unchanged, so a held key stays down.
+            if (state == InputAction.Press)
+            {
+                io.KeysDown[(int) key] = true;
+            }
+            else if (state == InputAction.Release)
+            {
+                io.KeysDown[(int) key] = false;
+            }
+
+            // Modifier state is derived from the left and right keys rather than from mods. Either
+            // side pressed sets the flag.
+            io.KeyCtrl = io.KeysDown[(int) Keys.ControlLeft] || io.KeysDown[(int) Keys.ControlRight];
+            io.KeyShift = io.KeysDown[(int) Keys.ShiftLeft] || io.KeysDown[(int) Keys.ShiftRight];
+            io.KeyAlt = io.KeysDown[(int) Keys.AltLeft] || io.KeysDown[(int) Keys.AltRight];
+            io.KeySuper = io.KeysDown[(int) Keys.SuperLeft] || io.KeysDown[(int) Keys.SuperRight];
+        }
+
+        private unsafe void ScrollCallback(WindowHandle* window, double x, double y)
+        {
+            prevUserCallbackScroll?.Invoke(this.window, x, y);
+            var io = ImGui.GetIO();
+            // Scroll amounts add up until ImGui consumes them, so two events of 1.0 in one frame
+            // give 2.0.
+            io.MouseWheelH += (float) x;
+            io.MouseWheel += (float) y;
+        }
+
+        private unsafe void MouseButtonCallback(WindowHandle* window, MouseButton button, InputAction state,
+            KeyModifiers modifiers)
+        {
+            prevUserCallbackMouseButton?.Invoke(this.window, button, state, modifiers);
+
+            // Only presses are latched here. A press and release within the same frame still
+            // leaves the flag set.
+            if (state == InputAction.Press)
+            {
+                mouseJustPressed[(int) button] = true;
+            }
+        }
+
+        #region Nested type: ImGuiViewportDataGlfw
+
+        /// <summary>
+        /// Per-viewport platform data. It is boxed behind a GCHandle whose IntPtr is stored in
+        /// PlatformUserData.
+        /// </summary>
+        private struct ImGuiViewportDataGlfw
+        {
+            public unsafe WindowHandle* Window { get; set; }
+            public bool WindowOwned { get; set; }
+            public int IgnoreWindowPosEventFrame { get; set; }
+            public int IgnoreWindowSizeEventFrame { get; set; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace Akytos;
+
+/// <summary>
+/// Wraps a behavior for the registry; Enabled starts true and gates only OnUpdate in ScriptSystem.
+/// </summary>
+internal class ScriptableComponent : IComponent {
+   public ScriptableComponent(GameBehavior gameBehavior) {
+      this.GameBehavior = gameBehavior;
+   }
+
+   public GameBehavior GameBehavior { get; }
+   public bool Enabled { get; set; } = true;
+}

@@ -1,0 +1,10 @@
+namespace Akytos;
+
+/// <summary>
+/// Selects whether a sprite is drawn once or tiled.
+/// </summary>
+public enum SpriteDrawMode
+{
+    Simple,
+    Tiled
+}
