@@ -31,7 +31,7 @@ namespace Akytos
         /// <summary>
         /// The length of the clip in seconds.
         /// </summary>
-        public float Length { get; private set; }
+        public float Length { get; internal set; }
 
         /// <summary>
         /// The timestamp that is currently being animated.
@@ -79,7 +79,7 @@ namespace Akytos
 
             animationLanes[target][propertyName].AddKeyFrame(timestamp, value);
 
-            // Length is the largest timestamp added, not a separate duration.
+            // Length is the largest timestamp added; only AddKeyFrames stretches it to a duration.
             if (timestamp > Length) Length = timestamp;
         }
     }
@@ -89,7 +89,7 @@ namespace Akytos
         /// <summary>
         /// Adds equally distributed keyframes over a duration with multiple values. 
         /// For example, 2 keyframes over 1 second will be distributed every 0.5 seconds until it reaches the 1 second timestamp
-        /// The first value will be assumed at 0.0s and the second one at 0.5s.
+        /// The first value will be assumed at 0.0s and the second one at 0.5s, held until the clip's length of 1s.
         /// </summary>
         /// <param name="clip">The <see cref="AnimationClip"/> to add keyframes to.</param>
         /// <param name="target">The target the property holder</param>
@@ -100,7 +100,8 @@ namespace Akytos
             string propertyName, object[] values)
         {
             // Values are spaced duration / count apart starting at 0. Four values over 1 s land at
-            // 0, 0.25, 0.5 and 0.75, so Length becomes 0.75. With no values nothing is added.
+            // 0, 0.25, 0.5 and 0.75, and Length becomes 1, so the last value holds for its share.
+            // With no values nothing is added.
             var count = values.Length;
             float distKeys = duration / count;
 
@@ -109,6 +110,8 @@ namespace Akytos
                 float timestamp = distKeys * i;
                 clip.AddKeyFrame(target, timestamp, propertyName, values[i]);
             }
+
+            if (count > 0 && duration > clip.Length) clip.Length = duration;
         }
     }
 
@@ -237,9 +240,10 @@ namespace Akytos
                             {
                                 if (clip.BlendMode != AnimationBlendMode.Discrete && interpolator != null)
                                 {
+                                    // The last keyframe blends toward the first until the clip's end.
                                     var interpolatedValue = interpolator.Interpolate(
                                         frame.Value, nextFrame.Value,
-                                        frame.TimeStamp, nextFrame.TimeStamp,
+                                        frame.TimeStamp, nextKeyId != 0 ? nextFrame.TimeStamp : clip.Length,
                                         clip.CurrentTimeStamp
                                     );
 

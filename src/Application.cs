@@ -125,7 +125,8 @@ namespace Akytos
             Debug.LogInfo("Application started successfully!");
             while(isRunning)
             {
-                // While minimized, layer updates, ImGui and the window update are all skipped.
+                // While minimized, layer updates and ImGui are skipped; the window still polls its
+                // events, so that a restore or a close can arrive.
                 if(!isMinimized)
                 {
                     // Declared without braces, so this timer spans the whole iteration, including
@@ -160,6 +161,10 @@ namespace Akytos
                         Window.OnUpdate();
                     }
                 }
+                else
+                {
+                    Window.OnUpdate();
+                }
             }
 
             layerStack.Clear();
@@ -183,6 +188,7 @@ namespace Akytos
             var windowFactory = serviceContainer.GetInstance<IWindowFactory>();
             Window = windowFactory.CreateWindow(title, windowWidth, windowHeight);
             Window.SetEventCallback(eventCallback);
+            renderApi.Init();
             
             // ImGuiEnabled is init-only, so it is read only once, here and each frame.
             if(ImGuiEnabled)

@@ -97,7 +97,7 @@ namespace Akytos
         /// Applied as scale, then rotation about Z, then translation. System.Numerics uses row
         /// vectors. Rotation is held in degrees and converted here.
         /// </summary>
-        public static explicit operator Matrix4x4(Transform2DComponent transform)
+        public static implicit operator Matrix4x4(Transform2DComponent transform)
         {
             return Matrix4x4.CreateScale(new Vector3(transform.Scale.X, transform.Scale.Y, 1)) *
                    Matrix4x4.CreateRotationZ(transform.Rotation.ToRadians()) *

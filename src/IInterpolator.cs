@@ -27,6 +27,6 @@ public interface IInterpolator<T> : IInterpolator
 
 public enum AnimationBlendMode
 {
-    None,
+    Discrete,
     Linear
 }

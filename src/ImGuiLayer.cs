@@ -1,5 +1,8 @@
 using Akytos.Events;
+using Akytos.OpenGL;
 using ImGuiNET;
+using Glfw = Silk.NET.GLFW.Glfw;
+using WindowHandle = Silk.NET.GLFW.WindowHandle;
 
 namespace Akytos;
 
@@ -16,10 +19,29 @@ public class ImGuiLayer : ILayer, IGameInstance {
    public bool BlockEvents { get; set; }
    public string Name => "ImGui";
 
+   /// <summary>
+   /// Only one ImGui context may be live at a time. ViewportsEnable is set before the window
+   /// controller initializes, since it installs the viewport hooks only when the flag is on.
+   /// </summary>
+   public unsafe void OnAttach() {
+      if (isInitialized) throw new ImGuiException("An ImGui context is already live.");
+
+      ImGui.CreateContext();
+      ImGuiIOPtr io = ImGui.GetIO();
+      io.ConfigFlags |= ImGuiConfigFlags.DockingEnable;
+      io.ConfigFlags |= ImGuiConfigFlags.ViewportsEnable;
+
+      imGuiWindowController.Initialize((WindowHandle*) Application.Instance.Window.Handle, installCallbacks: true,
+         GlfwClientApi.OpenGL);
+      imGuiController.Initialize();
+      isInitialized = true;
+   }
+
    public void OnDetach() {
       imGuiController.Shutdown();
       imGuiWindowController.Shutdown();
       ImGui.DestroyContext();
+      isInitialized = false;
    }
 
    /// <summary>
@@ -30,6 +52,16 @@ public class ImGuiLayer : ILayer, IGameInstance {
       imGuiController.NewFrame();
       imGuiWindowController.NewFrame();
       ImGui.NewFrame();
+   }
+
+   /// <summary>
+   /// Viewport windows are drawn with their own contexts, so the application window's context is
+   /// made current again before returning.
+   /// </summary>
+   public unsafe void End() {
+      ImGui.Render();
+      imGuiController.Render(ImGui.GetDrawData());
+      Glfw.GetApi().MakeContextCurrent((WindowHandle*) Application.Instance.Window.Handle);
    }
 
    public void OnImGui() {

@@ -10,7 +10,7 @@ namespace Akytos;
 /// Layers sit at indices below iterator and overlays at or above it, so enumeration always yields
 /// layers before overlays.
 /// </summary>
-internal class LayerStack : ILayerStack {
+internal class LayerStack : ILayerStack, IEnumerable<ILayer> {
    private readonly IServiceFactory serviceFactory;
    private readonly List<ILayer> layers = new();
    private int iterator;

@@ -57,15 +57,16 @@ public class OrtographicCamera : ICamera {
    }
 
    /// <summary>
-   /// The view matrix is the inverse of the camera's own translation and Z rotation, so moving the
-   /// camera right shifts the world left.
+   /// The view matrix is the inverse of the camera's own transform, its Z rotation and then its
+   /// translation (row vectors), so moving the camera right shifts the world left and a rotated
+   /// camera turns the world about itself.
    /// </summary>
    private void RecalculateViewMatrix() {
       Matrix4x4 translation = Matrix4x4.CreateTranslation(Position);
 
       Matrix4x4 rotation = Matrix4x4.CreateRotationZ(Rotation.ToRadians());
 
-      bool success = Matrix4x4.Invert(translation * rotation, out viewMatrix);
+      bool success = Matrix4x4.Invert(rotation * translation, out viewMatrix);
       if (!success) {
          Debug.LogError("An error occured while attempting to inverse transform to view matrix");
          // Throwing here leaves ViewProjectionMatrix at its previous value.

@@ -87,7 +87,7 @@ public class Renderer2D : IRenderer2D {
 
    public void DrawSprite(Sprite sprite, Color color, Transform2DComponent transform,
       SpriteRenderSettings additionalSettings) {
-      if (quadIndexCount > MaxIndices) FlushAndReset();
+      if (quadIndexCount >= MaxIndices) FlushAndReset();
 
       // Works on a new Transform2DComponent, so the size and flip scaling below is applied to it
       // and not to the entity's component.
@@ -149,12 +149,29 @@ public class Renderer2D : IRenderer2D {
          quadVertices.Add(vertex);
       }
 
+      this.quadIndexCount += 6;
       this.Statistics.QuadCount++;
+   }
+
+   /// <summary>
+   /// Uploads the batch's vertices to the quad vertex buffer and draws them; an empty batch draws
+   /// nothing.
+   /// </summary>
+   public unsafe void EndScene() {
+      if (this.quadIndexCount == 0) return;
+
+      float[] vertices = this.quadVertices.ToArray().ToFloatArray();
+      fixed (float* data = vertices) {
+         this.quadVertexBuffer.SetData(data, vertices.Length * sizeof(float));
+      }
+
+      this.Flush();
    }
 
    private void Flush() {
       // Only slots filled in this batch are bound; vertices never refer to a higher index.
       for (int i = 0; i < this.textureSlotIndex; i++) textureSlots[i].Bind(i);
+      this.quadVertexArray.Bind();
       renderApi.DrawIndexed(this.quadVertexArray, this.quadIndexCount);
       Statistics.DrawCalls++;
    }

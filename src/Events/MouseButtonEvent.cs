@@ -11,10 +11,11 @@ public abstract class MouseButtonEvent : Event
     }
     public MouseButton MouseButton { get; }
     /// <summary>
-    /// Mouse button events report Mouse and Input but not the MouseButton category flag.
+    /// Mouse button events report Mouse, MouseButton and Input.
     /// </summary>
     public override int CategoryFlags => (int)(
         EventCategory.Mouse |
+        EventCategory.MouseButton |
         EventCategory.Input);
 }
 

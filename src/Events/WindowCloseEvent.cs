@@ -6,7 +6,7 @@ namespace Akytos.Events
     public class WindowCloseEvent : Event
     {
         public override EventType EventType => Events.EventType.WindowClose;
-        public override int CategoryFlags => (int) EventCategory.EventCategoryApplication;
+        public override int CategoryFlags => (int) EventCategory.Application;
 
         public override string ToString()
         {

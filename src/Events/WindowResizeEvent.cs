@@ -15,7 +15,7 @@ namespace Akytos.Events
         public int Height { get; }
 
         public override EventType EventType => Events.EventType.WindowResize;
-        public override int CategoryFlags => (int) EventCategory.EventCategoryApplication;
+        public override int CategoryFlags => (int) EventCategory.Application;
 
         public override string ToString()
         {

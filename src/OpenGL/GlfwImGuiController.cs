@@ -225,6 +225,72 @@ namespace Akytos.OpenGL
         }
 
         /// <summary>
+        /// Feeds ImGui the display size, frame time and mouse state of the frame about to start.
+        /// </summary>
+        public unsafe void NewFrame()
+        {
+            var io = ImGui.GetIO();
+
+            glfw.GetWindowSize(window, out var width, out var height);
+            glfw.GetFramebufferSize(window, out var displayWidth, out var displayHeight);
+            io.DisplaySize = new Vector2(width, height);
+            // Skipped while the window has no area, so the scale is never a division by zero.
+            if (width > 0 && height > 0)
+            {
+                io.DisplayFramebufferScale = new Vector2((float) displayWidth / width, (float) displayHeight / height);
+            }
+
+            var currentTime = glfw.GetTime();
+            io.DeltaTime = time > 0.0 ? (float) (currentTime - time) : 1.0f / 60.0f;
+            time = currentTime;
+
+            UpdateMousePosAndButtons();
+            UpdateMouseCursor();
+
+            if (wantUpdateMonitors)
+            {
+                UpdateMonitors();
+            }
+        }
+
+        /// <summary>
+        /// A button counts as down if it is held now or was pressed since the last frame. With
+        /// viewports enabled the mouse position is in OS screen coordinates, taken from whichever
+        /// viewport window has focus.
+        /// </summary>
+        private unsafe void UpdateMousePosAndButtons()
+        {
+            var io = ImGui.GetIO();
+            for (var i = 0; i < mouseJustPressed.Length; i++)
+            {
+                io.MouseDown[i] = mouseJustPressed[i] || glfw.GetMouseButton(window, i) != 0;
+                mouseJustPressed[i] = false;
+            }
+
+            // Stays at -float.MaxValue, ImGui's "no mouse", when no window has focus.
+            io.MousePos = new Vector2(-float.MaxValue, -float.MaxValue);
+            if ((io.ConfigFlags & ImGuiConfigFlags.ViewportsEnable) != 0)
+            {
+                var platformIo = ImGui.GetPlatformIO();
+                for (var i = 0; i < platformIo.Viewports.Size; i++)
+                {
+                    var windowHandle = (WindowHandle*) platformIo.Viewports[i].PlatformHandle;
+                    if (glfw.GetWindowAttrib(windowHandle, WindowAttributeGetter.Focused) != 0)
+                    {
+                        glfw.GetCursorPos(windowHandle, out var mouseX, out var mouseY);
+                        glfw.GetWindowPos(windowHandle, out var windowX, out var windowY);
+                        io.MousePos = new Vector2((float) mouseX + windowX, (float) mouseY + windowY);
+                    }
+                }
+            }
+            else if (glfw.GetWindowAttrib(window, WindowAttributeGetter.Focused) != 0)
+            {
+                glfw.GetCursorPos(window, out var mouseX, out var mouseY);
+                io.MousePos = new Vector2((float) mouseX, (float) mouseY);
+            }
+        }
+
+        /// <summary>
         /// Applies ImGui's requested cursor to every viewport window. It leaves the cursor alone
         /// when cursor changes are turned off or the cursor is disabled, as when it is captured.
         /// </summary>
@@ -261,6 +327,42 @@ namespace Akytos.OpenGL
             }
         }
 
+        /// <summary>
+        /// Rebuilds ImGui's monitor list from GLFW. The list is allocated with ImGui's own allocator
+        /// because ImGui frees it itself when the context is destroyed.
+        /// </summary>
+        private unsafe void UpdateMonitors()
+        {
+            var platformIo = ImGui.GetPlatformIO();
+            var monitors = glfw.GetMonitors(out var monitorsCount);
+            var data = (ImGuiPlatformMonitor*) ImGui.MemAlloc((uint) (monitorsCount * sizeof(ImGuiPlatformMonitor)));
+            for (var i = 0; i < monitorsCount; i++)
+            {
+                glfw.GetMonitorPos(monitors[i], out var x, out var y);
+                var videoMode = glfw.GetVideoMode(monitors[i]);
+                glfw.GetMonitorWorkarea(monitors[i], out var workX, out var workY, out var workWidth,
+                    out var workHeight);
+                glfw.GetMonitorContentScale(monitors[i], out var xScale, out _);
+                data[i] = new ImGuiPlatformMonitor
+                {
+                    MainPos = new Vector2(x, y),
+                    MainSize = new Vector2(videoMode->Width, videoMode->Height),
+                    WorkPos = new Vector2(workX, workY),
+                    WorkSize = new Vector2(workWidth, workHeight),
+                    DpiScale = xScale
+                };
+            }
+
+            // ImGui.NET exposes the vector's fields as read-only, so they are written through
+            // their addresses. The previous list is freed first.
+            var vector = &platformIo.NativePtr->Monitors;
+            ImGui.MemFree(vector->Data);
+            *(int*) &vector->Size = monitorsCount;
+            *(int*) &vector->Capacity = monitorsCount;
+            *(IntPtr*) &vector->Data = (IntPtr) data;
+            wantUpdateMonitors = false;
+        }
+
         private unsafe void InitPlatformInterface()
         {
             var platformIo = ImGui.GetPlatformIO();
@@ -275,9 +377,9 @@ namespace Akytos.OpenGL
             platformIo.Platform_SetWindowTitle = Marshal.GetFunctionPointerForDelegate(setWindowTitle);
             platformIo.Platform_RenderWindow = Marshal.GetFunctionPointerForDelegate(renderWindow);
             platformIo.Platform_SwapBuffers = Marshal.GetFunctionPointerForDelegate(swapBuffers);
-            ImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowPos(platformIo.NativePtr,
+            CImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowPos(platformIo.NativePtr,
                 Marshal.GetFunctionPointerForDelegate(getWindowPos));
-            ImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowSize(platformIo.NativePtr,
+            CImGuiNative.ImGuiPlatformIO_Set_Platform_GetWindowSize(platformIo.NativePtr,
                 Marshal.GetFunctionPointerForDelegate(getWindowSize));
 
             var mainViewport = ImGui.GetMainViewport();
@@ -572,7 +674,7 @@ namespace Akytos.OpenGL
             io.MouseWheel += (float) y;
         }
 
-        private unsafe void MouseButtonCallback(WindowHandle* window, MouseButton button, InputAction state,
+        private unsafe void MouseButtonCallback(WindowHandle* window, Silk.NET.GLFW.MouseButton button, InputAction state,
             KeyModifiers modifiers)
         {
             prevUserCallbackMouseButton?.Invoke(this.window, button, state, modifiers);
@@ -583,6 +685,62 @@ namespace Akytos.OpenGL
             {
                 mouseJustPressed[(int) button] = true;
             }
+        }
+
+        private unsafe void CursorPositionCallback(WindowHandle* window, double x, double y)
+        {
+            // The position itself is read in NewFrame, so this only forwards the event.
+            if (prevUserCallbackCursorPos != null && this.window == window)
+            {
+                prevUserCallbackCursorPos(this.window, x, y);
+            }
+        }
+
+        private unsafe void WindowCloseCallback(WindowHandle* window)
+        {
+            var viewport = ImGui.FindViewportByPlatformHandle((IntPtr) window);
+            if (viewport.NativePtr != null)
+            {
+                viewport.PlatformRequestClose = true;
+            }
+        }
+
+        /// <summary>
+        /// A move ImGui made itself through SetWindowPos is not reported back. GLFW may deliver
+        /// that event a frame late, hence the one frame of slack. The same holds for sizes below.
+        /// </summary>
+        private unsafe void WindowPosCallback(WindowHandle* window, int x, int y)
+        {
+            var viewport = ImGui.FindViewportByPlatformHandle((IntPtr) window);
+            if (viewport.NativePtr == null)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            if (ImGui.GetFrameCount() <= data.IgnoreWindowPosEventFrame + 1)
+            {
+                return;
+            }
+
+            viewport.PlatformRequestMove = true;
+        }
+
+        private unsafe void WindowSizeCallback(WindowHandle* window, int width, int height)
+        {
+            var viewport = ImGui.FindViewportByPlatformHandle((IntPtr) window);
+            if (viewport.NativePtr == null)
+            {
+                return;
+            }
+
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
+            if (ImGui.GetFrameCount() <= data.IgnoreWindowSizeEventFrame + 1)
+            {
+                return;
+            }
+
+            viewport.PlatformRequestResize = true;
         }
 
         #region Nested type: ImGuiViewportDataGlfw

@@ -155,8 +155,8 @@ namespace Akytos.OpenGL
             {
                 Event ev = action switch
                 {
-                    InputAction.Press   => new MouseButtonPressedEvent(button),
-                    InputAction.Release => new MouseButtonReleasedEvent(button),
+                    InputAction.Press   => new MouseButtonPressedEvent((MouseButton)button),
+                    InputAction.Release => new MouseButtonReleasedEvent((MouseButton)button),
                     _                   => null
                 };
                 eventCallback?.Invoke(ev);

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Numerics;
+using System.Runtime.InteropServices;
 using ImGuiNET;
 using Silk.NET.GLFW;
 using Silk.NET.OpenGL;
@@ -69,7 +70,7 @@ namespace Akytos.OpenGL
             {
                 var viewport = platformIo.Viewports[i];
                 // Minimized viewports are skipped.
-                if ((viewport.Flags & ImGuiViewportFlags.IsMinimized) == 0)
+                if ((viewport.Flags & ImGuiViewportFlags.Minimized) == 0)
                     this.RenderDrawData(viewport.DrawData);
             }
         }
@@ -157,6 +158,43 @@ namespace Akytos.OpenGL
             this.gl.BindVertexArray(lastVertexArray);
         }
 
+        private void InitPlatformInterface()
+        {
+            var platformIo = ImGui.GetPlatformIO();
+            platformIo.Renderer_RenderWindow = Marshal.GetFunctionPointerForDelegate(this.renderWindow);
+        }
+
+        /// <summary>
+        /// The font atlas is uploaded as an RGBA texture whose id becomes the atlas's texture id.
+        /// The caller's texture binding is kept.
+        /// </summary>
+        private unsafe void CreateFontsTexture()
+        {
+            var io = ImGui.GetIO();
+            io.Fonts.GetTexDataAsRGBA32(out byte* pixels, out var width, out var height);
+
+            var lastTexture = (uint) this.gl.GetInteger(GetPName.TextureBinding2D);
+            this.fontTexture = this.gl.GenTexture();
+            this.gl.BindTexture(TextureTarget.Texture2D, this.fontTexture);
+            this.gl.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int) GLEnum.Linear);
+            this.gl.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int) GLEnum.Linear);
+            this.gl.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+            this.gl.TexImage2D(TextureTarget.Texture2D, 0, InternalFormat.Rgba, (uint) width, (uint) height, 0,
+                PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
+
+            io.Fonts.SetTexID((IntPtr) this.fontTexture);
+
+            this.gl.BindTexture(TextureTarget.Texture2D, lastTexture);
+        }
+
+        private void DestroyFontsTexture()
+        {
+            if (this.fontTexture != 0)
+                this.gl.DeleteTexture(this.fontTexture);
+            ImGui.GetIO().Fonts.SetTexID(IntPtr.Zero);
+            this.fontTexture = 0;
+        }
+
         private void ShutdownPlatformInterface()
         {
             ImGui.DestroyPlatformWindows();
@@ -203,12 +241,12 @@ namespace Akytos.OpenGL
         }
 
         /// <summary>
-        /// Per-viewport render callback. It clears to opaque black only when the viewport has
+        /// Per-viewport render callback. It clears to opaque black unless the viewport has
         /// NoRendererClear set, then draws the viewport's draw data.
         /// </summary>
         private void RenderWindow(ImGuiViewportPtr viewport, IntPtr args)
         {
-            if ((viewport.Flags & ImGuiViewportFlags.NoRendererClear) != 0)
+            if ((viewport.Flags & ImGuiViewportFlags.NoRendererClear) == 0)
             {
                 var color = new Vector4(0, 0, 0, 1);
                 this.gl.ClearColor(color.X, color.Y, color.Z, color.W);
@@ -246,6 +284,94 @@ namespace Akytos.OpenGL
 
             // Restore modified GL state
             this.LoadOpenGLBackup(backup);
+        }
+
+        /// <summary>
+        /// Sets the GL state for ImGui's triangles and returns a new vertex array over the two
+        /// buffers, laid out as ImDrawVert. The caller deletes it after drawing.
+        /// </summary>
+        private unsafe uint PrepareForRender(ImDrawDataPtr drawData, uint width, uint height)
+        {
+            this.gl.Enable(EnableCap.Blend);
+            this.gl.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            this.gl.Disable(EnableCap.CullFace);
+            this.gl.Disable(EnableCap.DepthTest);
+            this.gl.Enable(EnableCap.ScissorTest);
+
+            this.gl.Viewport(0, 0, width, height);
+            // Maps DisplayPos (top left) to DisplayPos + DisplaySize (bottom right), with y down.
+            var left = drawData.DisplayPos.X;
+            var right = drawData.DisplayPos.X + drawData.DisplaySize.X;
+            var top = drawData.DisplayPos.Y;
+            var bottom = drawData.DisplayPos.Y + drawData.DisplaySize.Y;
+            var orthoProjection = new Matrix4x4(
+                2.0f / (right - left), 0.0f, 0.0f, 0.0f,
+                0.0f, 2.0f / (top - bottom), 0.0f, 0.0f,
+                0.0f, 0.0f, -1.0f, 0.0f,
+                (right + left) / (left - right), (top + bottom) / (bottom - top), 0.0f, 1.0f);
+
+            // Uniforms go to the program in use, so it is bound first.
+            this.gl.UseProgram(this.shaderHandle);
+            this.gl.Uniform1(this.attribLocationTex, 0);
+            this.gl.UniformMatrix4(this.attribLocationProjMtx, 1, false, (float*) &orthoProjection);
+            this.gl.BindSampler(0, 0);
+
+            var vertexArray = this.gl.GenVertexArray();
+            this.gl.BindVertexArray(vertexArray);
+            this.gl.BindBuffer(BufferTargetARB.ArrayBuffer, this.vboHandle);
+            this.gl.BindBuffer(BufferTargetARB.ElementArrayBuffer, this.elementsHandle);
+            this.gl.EnableVertexAttribArray(0);
+            this.gl.EnableVertexAttribArray(1);
+            this.gl.EnableVertexAttribArray(2);
+            var stride = (uint) sizeof(ImDrawVert);
+            this.gl.VertexAttribPointer(0, 2, VertexAttribPointerType.Float, false, stride, (void*) 0);
+            this.gl.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, stride, (void*) 8);
+            this.gl.VertexAttribPointer(2, 4, VertexAttribPointerType.UnsignedByte, true, stride, (void*) 16);
+            return vertexArray;
+        }
+
+        /// <summary>
+        /// Uploads each command list and draws its commands, scissored to their clip rects. The
+        /// vertex array made by PrepareForRender is deleted at the end.
+        /// </summary>
+        private unsafe void Draw(ImDrawDataPtr drawData, uint vertexArray, uint width, uint height)
+        {
+            // The clip rects were scaled to framebuffer pixels in RenderDrawData, so the offset is
+            // scaled the same way.
+            var clipOffset = drawData.DisplayPos * ImGui.GetIO().DisplayFramebufferScale;
+            for (var n = 0; n < drawData.CmdListsCount; n++)
+            {
+                var cmdList = drawData.CmdListsRange[n];
+                this.gl.BufferData(BufferTargetARB.ArrayBuffer, (nuint) (cmdList.VtxBuffer.Size * sizeof(ImDrawVert)),
+                    (void*) cmdList.VtxBuffer.Data, BufferUsageARB.StreamDraw);
+                this.gl.BufferData(BufferTargetARB.ElementArrayBuffer, (nuint) (cmdList.IdxBuffer.Size * sizeof(ushort)),
+                    (void*) cmdList.IdxBuffer.Data, BufferUsageARB.StreamDraw);
+
+                for (var i = 0; i < cmdList.CmdBuffer.Size; i++)
+                {
+                    var cmd = cmdList.CmdBuffer[i];
+                    if (cmd.UserCallback != IntPtr.Zero)
+                    {
+                        var callback = Marshal.GetDelegateForFunctionPointer<UserCallback>(cmd.UserCallback);
+                        callback(cmdList, cmd);
+                        continue;
+                    }
+
+                    var clip = new Vector4(cmd.ClipRect.X - clipOffset.X, cmd.ClipRect.Y - clipOffset.Y,
+                        cmd.ClipRect.Z - clipOffset.X, cmd.ClipRect.W - clipOffset.Y);
+                    if (clip.X >= width || clip.Y >= height || clip.Z < 0.0f || clip.W < 0.0f)
+                        continue;
+
+                    // GL's scissor origin is the bottom left, so y is flipped.
+                    this.gl.Scissor((int) clip.X, (int) (height - clip.W), (uint) (clip.Z - clip.X),
+                        (uint) (clip.W - clip.Y));
+                    this.gl.BindTexture(TextureTarget.Texture2D, (uint) cmd.TextureId);
+                    this.gl.DrawElementsBaseVertex(PrimitiveType.Triangles, cmd.ElemCount, DrawElementsType.UnsignedShort,
+                        (void*) (cmd.IdxOffset * sizeof(ushort)), (int) cmd.VtxOffset);
+                }
+            }
+
+            this.gl.DeleteVertexArray(vertexArray);
         }
 
         /// <summary>

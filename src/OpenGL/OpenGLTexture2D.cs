@@ -38,8 +38,9 @@ namespace Akytos.OpenGL
             if (image.PixelFormat == PixelFormat.Format24bppRgb ||
                 image.PixelFormat == PixelFormat.Format32bppRgb)
             {
+                // GDI+ stores these pixels as B, G, R (and an unused byte for 32-bit) in memory.
                 this.internalFormat = InternalFormat.Rgb8;
-                this.dataFormat = GLEnum.Rgb;
+                this.dataFormat = image.PixelFormat == PixelFormat.Format24bppRgb ? GLEnum.Bgr : GLEnum.Bgra;
             
             }
             else if(image.PixelFormat == PixelFormat.Format32bppPArgb ||
@@ -61,9 +62,9 @@ namespace Akytos.OpenGL
             gl.TexParameterI(TextureTarget.Texture2D, GLEnum.TextureMinFilter, (int) GLEnum.Linear);
             gl.TexParameterI(TextureTarget.Texture2D, GLEnum.TextureMagFilter, (int) GLEnum.Nearest);
 
-            // Alignment 1 means GL expects each row to start directly after the previous one. For
-            // example, a 3-pixel RGB row is read as 9 bytes.
-            gl.PixelStore(PixelStoreParameter.UnpackAlignment, 1);
+            // GDI+ pads each row to a multiple of 4 bytes, and alignment 4 reads the rows the same
+            // way. For example, a 3-pixel BGR row of 9 bytes is read as 12.
+            gl.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 
             gl.PixelStore(GLEnum.TextureInternalFormat, (int) this.internalFormat);
             // Storage is allocated first with no data, then filled from the locked bits by
