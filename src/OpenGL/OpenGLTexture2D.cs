@@ -106,8 +106,11 @@ namespace Akytos.OpenGL
             gl.BindTexture(TextureTarget.Texture2D, 0);
         }
 
-        ~OpenGLTexture2D()
+        unsafe ~OpenGLTexture2D()
         {
+            // GL objects can be deleted only on a thread whose context is current, which the
+            // finalizer thread never is; the context frees them when it is destroyed.
+            if (Glfw.GetApi().GetCurrentContext() == null) return;
             var gl = GL.GetApi(Glfw.GetApi().GetProcAddress);
             gl.DeleteTexture(this.textureID);
         }

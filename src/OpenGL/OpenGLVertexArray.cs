@@ -27,8 +27,11 @@ namespace Akytos.OpenGL
             set => this.SetIndexBuffer(value);
         }
 
-        ~OpenGLVertexArray()
+        unsafe ~OpenGLVertexArray()
         {
+            // GL objects can be deleted only on a thread whose context is current, which the
+            // finalizer thread never is; the context frees them when it is destroyed.
+            if (Glfw.GetApi().GetCurrentContext() == null) return;
             GL gl = GL.GetApi(Glfw.GetApi().GetProcAddress);
             gl.DeleteVertexArray(this.rendererID);
         }

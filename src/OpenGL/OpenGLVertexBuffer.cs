@@ -34,8 +34,11 @@ namespace Akytos.OpenGL
             gl.BufferData(BufferTargetARB.ArrayBuffer, (uint)size, null, BufferUsageARB.DynamicDraw);
         }
 
-        ~OpenGLVertexBuffer()
+        unsafe ~OpenGLVertexBuffer()
         {
+            // GL objects can be deleted only on a thread whose context is current, which the
+            // finalizer thread never is; the context frees them when it is destroyed.
+            if (Glfw.GetApi().GetCurrentContext() == null) return;
             var gl = GL.GetApi(Glfw.GetApi().GetProcAddress);
             gl.DeleteBuffer(rendererID);
         }
