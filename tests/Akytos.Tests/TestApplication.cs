@@ -22,6 +22,7 @@ namespace Akytos.Tests
             ImGuiEnabled = imGuiEnabled;
         }
 
+        public Action<IServiceRegistry> Register { get; set; }
         public Action<ProbeLayer> Attach { get; set; }
         public Action<ProbeLayer, Timestep> Update { get; set; }
         public Action<ProbeLayer, Event> Event { get; set; }
@@ -36,11 +37,21 @@ namespace Akytos.Tests
         protected override void RegisterServices(IServiceRegistry serviceRegistry)
         {
             serviceRegistry.Register<ProbeLayer>();
+            Register?.Invoke(serviceRegistry);
         }
 
         protected override void Initialize()
         {
             PushLayer<ProbeLayer>();
+        }
+
+        /// <summary>
+        /// Sends real X input to the test display, e.g. "mousemove --sync 10 10" or "key a".
+        /// </summary>
+        public static void XdoTool(string arguments)
+        {
+            using var process = System.Diagnostics.Process.Start("xdotool", arguments);
+            process.WaitForExit();
         }
 
         /// <summary>
