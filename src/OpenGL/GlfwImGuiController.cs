@@ -255,8 +255,8 @@ namespace Akytos.OpenGL
 
         /// <summary>
         /// A button counts as down if it is held now or was pressed since the last frame. With
-        /// viewports enabled the mouse position is in OS screen coordinates, taken from whichever
-        /// viewport window has focus.
+        /// viewports enabled the mouse position is in OS screen coordinates, and the position and
+        /// held buttons are taken from whichever viewport window has focus.
         /// </summary>
         private unsafe void UpdateMousePosAndButtons()
         {
@@ -280,6 +280,12 @@ namespace Akytos.OpenGL
                         glfw.GetCursorPos(windowHandle, out var mouseX, out var mouseY);
                         glfw.GetWindowPos(windowHandle, out var windowX, out var windowY);
                         io.MousePos = new Vector2((float) mouseX + windowX, (float) mouseY + windowY);
+                        // GLFW keeps button state per window, so a button held over a viewport
+                        // window is read from that window.
+                        for (var button = 0; button < mouseJustPressed.Length; button++)
+                        {
+                            io.MouseDown[button] |= glfw.GetMouseButton(windowHandle, button) != 0;
+                        }
                     }
                 }
             }

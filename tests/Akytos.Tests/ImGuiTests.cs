@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Numerics;
+using Akytos.Events;
+using ImGuiNET;
+using LightInject;
+using Xunit;
+
+namespace Akytos.Tests
+{
+    /// <summary>
+    /// The ImGui overlay of an application run under Xvfb. Hooks only record values; every
+    /// assertion runs after Run has returned, so a failure cannot leave an ImGui context alive.
+    /// </summary>
+    public class ImGuiTests
+    {
+        // Draws a fixed-size ImGui window at pos, in main-window coordinates.
+        private static bool Window(string name, Vector2 pos, Vector2 size, bool button = false)
+        {
+            ImGui.SetNextWindowPos(ImGui.GetMainViewport().Pos + pos);
+            ImGui.SetNextWindowSize(size);
+            ImGui.Begin(name, ImGuiWindowFlags.NoCollapse);
+            bool clicked = false;
+            if (button) clicked = ImGui.Button("Probe button", new Vector2(-1, -1));
+            else ImGui.Text("Hello from a layer");
+            ImGui.End();
+            return clicked;
+        }
+
+        // Runs xdotool and returns null on success, or what went wrong.
+        private static string Xdotool(string args)
+        {
+            try
+            {
+                using var process = Process.Start(new ProcessStartInfo("xdotool", args)
+                    { UseShellExecute = false, RedirectStandardError = true });
+                string error = process.StandardError.ReadToEnd();
+                process.WaitForExit(5000);
+                return process.ExitCode == 0 ? null : $"xdotool {args}: {error}";
+            }
+            catch (Exception e)
+            {
+                return $"xdotool {args}: {e.Message}";
+            }
+        }
+
+        private static unsafe void DisableIniFile() => ImGui.GetIO().NativePtr->IniFilename = null;
+
+        [Fact]
+        public void LayerWindowIsDrawnIntoTheFrame()
+        {
+            // Events are polled after ImGuiLayer.End and before the swap, so an event hook sees the
+            // finished back buffer. (GL_FRONT reads back black on Mesa under Xvfb.)
+            System.Drawing.Color? inside = null, outside = null;
+            string error = null;
+            var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 8 };
+            app.Attach = _ => DisableIniFile();
+            app.ImGuiDraw = _ => Window("Drawn", new Vector2(40, 40), new Vector2(160, 120));
+            app.Update = (layer, _) =>
+            {
+                var renderApi = layer.Services.GetInstance<IRenderApi>();
+                renderApi.SetClearColor(new Color(1, 0, 1, 1));
+                renderApi.Clear();
+                // Two moves, so a motion event arrives wherever the pointer was.
+                var o = ImGui.GetMainViewport().Pos;
+                if (layer.Frame == 4)
+                    error = Xdotool($"mousemove --sync {(int) o.X + 300} {(int) o.Y + 10} mousemove --sync {(int) o.X + 301} {(int) o.Y + 11}");
+            };
+            app.Event = (layer, e) =>
+            {
+                if (e is not MouseMovedEvent || layer.Frame < 5 || inside != null) return;
+                inside = TestApplication.ReadPixel(150, 140);
+                outside = TestApplication.ReadPixel(280, 200);
+            };
+
+            app.Run();
+
+            Assert.Null(error);
+            Assert.NotNull(inside);
+            Assert.Equal((255, 0, 255), (outside.Value.R, outside.Value.G, outside.Value.B));
+            // The default dark window background, nearly opaque over the magenta.
+            var c = inside.Value;
+            Assert.True(c.R < 80 && c.G < 80 && c.B < 80, $"inside was {c}");
+        }
+
+        [Fact]
+        public void BlockEventsStopsClicksOverImGuiWindowsOnly()
+        {
+            var pressed = new List<int>();
+            var buttonClicked = new List<int>();
+            var errors = new List<string>();
+            Vector2 origin = default;
+            var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 40 };
+            app.Attach = layer =>
+            {
+                DisableIniFile();
+                layer.Services.GetInstance<ImGuiLayer>().BlockEvents = true;
+            };
+            app.ImGuiDraw = layer =>
+            {
+                origin = ImGui.GetMainViewport().Pos;
+                if (Window("Blocker", new Vector2(20, 20), new Vector2(150, 100), button: true))
+                    buttonClicked.Add(layer.Frame);
+            };
+            app.Update = (layer, _) =>
+            {
+                string Click(float x, float y) =>
+                    Xdotool($"mousemove --sync {(int) (origin.X + x)} {(int) (origin.Y + y)} click 1");
+                if (layer.Frame == 10) errors.Add(Click(95, 80)); // over the ImGui window
+                if (layer.Frame == 20) errors.Add(Click(280, 200)); // outside it
+                if (layer.Frame == 30)
+                {
+                    layer.Services.GetInstance<ImGuiLayer>().BlockEvents = false;
+                    errors.Add(Click(95, 80)); // over it again, now unblocked
+                }
+            };
+            app.Event = (layer, e) =>
+            {
+                if (e is MouseButtonPressedEvent) pressed.Add(layer.Frame);
+            };
+
+            app.Run();
+
+            Assert.All(errors, Assert.Null);
+            // The first click reached ImGui (its button fired) but not the probe layer below.
+            Assert.Contains(buttonClicked, f => f >= 10 && f < 20);
+            Assert.DoesNotContain(pressed, f => f < 20);
+            Assert.Contains(pressed, f => f >= 20 && f < 30);
+            Assert.Contains(pressed, f => f >= 30);
+            Assert.Contains(buttonClicked, f => f >= 30);
+        }
+
+        [Fact]
+        public void WindowOutsideTheMainWindowGetsAPlatformWindow()
+        {
+            int viewports = 0;
+            IntPtr handle = IntPtr.Zero;
+            var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 10 };
+            app.Attach = _ => DisableIniFile();
+            app.ImGuiDraw = _ => Window("Outside", new Vector2(400, 20), new Vector2(120, 80));
+            app.Update = (layer, _) =>
+            {
+                if (layer.Frame < 2) return;
+                var platformIo = ImGui.GetPlatformIO();
+                viewports = platformIo.Viewports.Size;
+                if (viewports > 1) handle = platformIo.Viewports[1].PlatformHandle;
+            };
+
+            app.Run();
+
+            Assert.Equal(2, viewports);
+            Assert.NotEqual(IntPtr.Zero, handle);
+        }
+
+        [Fact]
+        public void DetachDestroysTheContextSoAnotherApplicationCanRun()
+        {
+            int drawn = 0;
+            for (int run = 0; run < 2; run++)
+            {
+                var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 3 };
+                app.Attach = _ => DisableIniFile();
+                app.ImGuiDraw = _ =>
+                {
+                    Window("Again", new Vector2(10, 10), new Vector2(100, 60));
+                    drawn++;
+                };
+
+                var error = Record.Exception(app.Run);
+
+                Assert.Null(error);
+                Assert.Equal(IntPtr.Zero, ImGui.GetCurrentContext());
+            }
+            Assert.Equal(6, drawn);
+        }
+    }
+}
