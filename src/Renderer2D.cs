@@ -119,7 +119,9 @@ public class Renderer2D : IRenderer2D {
 
          //When texture not found add to slot list
          if (textureIndex == 0) {
-            // A texture not yet in this batch takes the next free slot.
+            // A texture not yet in this batch takes the next free slot; with every slot taken the
+            // batch is flushed first.
+            if (textureSlotIndex >= MaxTextureSlots) FlushAndReset();
             textureIndex = textureSlotIndex;
             textureSlots[textureSlotIndex] = texture;
             textureSlotIndex++;
