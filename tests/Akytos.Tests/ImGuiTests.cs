@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Numerics;
+using System.Runtime.InteropServices;
 using Akytos.Events;
 using ImGuiNET;
 using LightInject;
@@ -47,7 +48,7 @@ namespace Akytos.Tests
 
         private static unsafe void DisableIniFile() => ImGui.GetIO().NativePtr->IniFilename = null;
 
-        [Fact]
+        [ImGuiFact]
         public void LayerWindowIsDrawnIntoTheFrame()
         {
             // Events are polled after ImGuiLayer.End and before the swap, so an event hook sees the
@@ -84,7 +85,7 @@ namespace Akytos.Tests
             Assert.True(c.R < 80 && c.G < 80 && c.B < 80, $"inside was {c}");
         }
 
-        [Fact]
+        [ImGuiFact]
         public void BlockEventsStopsClicksOverImGuiWindowsOnly()
         {
             var pressed = new List<int>();
@@ -131,7 +132,7 @@ namespace Akytos.Tests
             Assert.Contains(buttonClicked, f => f >= 30);
         }
 
-        [Fact]
+        [ImGuiFact]
         public void WindowOutsideTheMainWindowGetsAPlatformWindow()
         {
             int viewports = 0;
@@ -153,7 +154,7 @@ namespace Akytos.Tests
             Assert.NotEqual(IntPtr.Zero, handle);
         }
 
-        [Fact]
+        [ImGuiFact]
         public void DetachDestroysTheContextSoAnotherApplicationCanRun()
         {
             int drawn = 0;
@@ -173,6 +174,18 @@ namespace Akytos.Tests
                 Assert.Equal(IntPtr.Zero, ImGui.GetCurrentContext());
             }
             Assert.Equal(6, drawn);
+        }
+    }
+
+    /// <summary>
+    /// ImGui.NET 1.89.1 ships its native cimgui library for x64 only; elsewhere these tests are skipped.
+    /// </summary>
+    public sealed class ImGuiFactAttribute : FactAttribute
+    {
+        public ImGuiFactAttribute()
+        {
+            if (RuntimeInformation.ProcessArchitecture != Architecture.X64)
+                Skip = "ImGui.NET 1.89.1 ships no native cimgui library for " + RuntimeInformation.ProcessArchitecture;
         }
     }
 }
