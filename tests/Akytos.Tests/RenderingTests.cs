@@ -282,7 +282,8 @@ public class RenderingTests
     private static Pixel[] Draw(Action<Scene, IAssetFactory, OrtographicCamera> build, params (float x, float y)[] points)
     {
         Pixel[] seen = null;
-        RunScene(build, (_, _) => (seen = Read(points)) != null);
+        // A few frames in, so that a window just created under load has settled.
+        RunScene(build, (_, frame) => frame >= 2 && (seen = Read(points)) != null);
         return seen;
     }
 
