@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Akytos.Events;
 using LightInject;
-using Silk.NET.GLFW;
 using Xunit;
 
 namespace Akytos.Tests
@@ -73,7 +72,7 @@ namespace Akytos.Tests
                 },
                 Update = (layer, _) =>
                 {
-                    if (layer.Frame == 0) ResizeWindow(300, 200);
+                    if (layer.Frame == 0) TestApplication.ResizeWindow(300, 200);
                     if (layer.Frame == 5) Application.Instance.Close();
                 },
                 Event = (_, e) => log.Add("Probe " + e.EventType)
@@ -109,11 +108,6 @@ namespace Akytos.Tests
             app.Run();
 
             Assert.Equal(new[] { "Attach", "Detach", "Attach", "Update", "Detach" }, log);
-        }
-
-        internal static unsafe void ResizeWindow(int width, int height)
-        {
-            Glfw.GetApi().SetWindowSize((WindowHandle*)Application.Instance.Window.Handle, width, height);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Akytos.Tests
             {
                 Update = (layer, _) =>
                 {
-                    if (layer.Frame == 1) ApplicationTests.ResizeWindow(200, 200);
+                    if (layer.Frame == 1) TestApplication.ResizeWindow(200, 200);
                     if (layer.Frame == 6)
                     {
                         GL.GetApi(Glfw.GetApi().GetProcAddress)

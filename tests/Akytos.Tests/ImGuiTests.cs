@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Numerics;
 using System.Runtime.InteropServices;
 using Akytos.Events;
@@ -29,23 +28,6 @@ namespace Akytos.Tests
             return clicked;
         }
 
-        // Runs xdotool and returns null on success, or what went wrong.
-        private static string Xdotool(string args)
-        {
-            try
-            {
-                using var process = Process.Start(new ProcessStartInfo("xdotool", args)
-                    { UseShellExecute = false, RedirectStandardError = true });
-                string error = process.StandardError.ReadToEnd();
-                process.WaitForExit(5000);
-                return process.ExitCode == 0 ? null : $"xdotool {args}: {error}";
-            }
-            catch (Exception e)
-            {
-                return $"xdotool {args}: {e.Message}";
-            }
-        }
-
         private static unsafe void DisableIniFile() => ImGui.GetIO().NativePtr->IniFilename = null;
 
         [ImGuiFact]
@@ -66,7 +48,7 @@ namespace Akytos.Tests
                 // Two moves, so a motion event arrives wherever the pointer was.
                 var o = ImGui.GetMainViewport().Pos;
                 if (layer.Frame == 4)
-                    error = Xdotool($"mousemove --sync {(int) o.X + 300} {(int) o.Y + 10} mousemove --sync {(int) o.X + 301} {(int) o.Y + 11}");
+                    error = TestApplication.XdoTool($"mousemove --sync {(int) o.X + 300} {(int) o.Y + 10} mousemove --sync {(int) o.X + 301} {(int) o.Y + 11}");
             };
             app.Event = (layer, e) =>
             {
@@ -107,7 +89,7 @@ namespace Akytos.Tests
             app.Update = (layer, _) =>
             {
                 string Click(float x, float y) =>
-                    Xdotool($"mousemove --sync {(int) (origin.X + x)} {(int) (origin.Y + y)} click 1");
+                    TestApplication.XdoTool($"mousemove --sync {(int) (origin.X + x)} {(int) (origin.Y + y)} click 1");
                 if (layer.Frame == 10) errors.Add(Click(95, 80)); // over the ImGui window
                 if (layer.Frame == 20) errors.Add(Click(280, 200)); // outside it
                 if (layer.Frame == 30)

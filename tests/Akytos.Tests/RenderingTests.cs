@@ -3,7 +3,6 @@ using System.IO;
 using System.Numerics;
 using Akytos.Events;
 using LightInject;
-using Silk.NET.GLFW;
 using Xunit;
 using Pixel = System.Drawing.Color;
 
@@ -295,7 +294,7 @@ public class RenderingTests
         int after = 0;
         RunScene(build, (_, frame) =>
         {
-            if (frame == 0) ResizeWindow(400, 200);
+            if (frame == 0) TestApplication.ResizeWindow(400, 200);
             if (!resized || ++after < 2) return false;
             measure();
             return true;
@@ -305,9 +304,6 @@ public class RenderingTests
             onEvent?.Invoke(e);
         });
     }
-
-    private static unsafe void ResizeWindow(int width, int height) =>
-        Glfw.GetApi().SetWindowSize((WindowHandle*)Application.Instance.Window.Handle, width, height);
 
     private static void RunOnce(Action<ProbeLayer> body) =>
         new TestApplication { Update = (layer, _) => { body(layer); Application.Instance.Close(); } }.Run();

@@ -46,12 +46,32 @@ namespace Akytos.Tests
         }
 
         /// <summary>
-        /// Sends real X input to the test display, e.g. "mousemove --sync 10 10" or "key a".
+        /// Sends real X input to the test display, e.g. "mousemove --sync 10 10" or "key a", and
+        /// returns null on success, or what went wrong.
         /// </summary>
-        public static void XdoTool(string arguments)
+        public static string XdoTool(string arguments)
         {
-            using var process = System.Diagnostics.Process.Start("xdotool", arguments);
-            process.WaitForExit();
+            try
+            {
+                using var process = System.Diagnostics.Process.Start(
+                    new System.Diagnostics.ProcessStartInfo("xdotool", arguments)
+                        { UseShellExecute = false, RedirectStandardError = true });
+                string error = process.StandardError.ReadToEnd();
+                process.WaitForExit(5000);
+                return process.ExitCode == 0 ? null : $"xdotool {arguments}: {error}";
+            }
+            catch (Exception e)
+            {
+                return $"xdotool {arguments}: {e.Message}";
+            }
+        }
+
+        /// <summary>
+        /// Resizes the real window, so that GLFW reports the new size as it would for a user.
+        /// </summary>
+        public static unsafe void ResizeWindow(int width, int height)
+        {
+            Glfw.GetApi().SetWindowSize((WindowHandle*)Application.Instance.Window.Handle, width, height);
         }
 
         /// <summary>
