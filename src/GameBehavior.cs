@@ -56,7 +56,7 @@ public class GameBehavior : IGameInstance, IComponent {
    #endregion
 
    /// <summary>
-   /// Defaults to false; ScriptSystem checks ScriptableComponent.Enabled, not this flag.
+   /// Starts true; while false, ScriptSystem skips this behavior's OnUpdate.
    /// </summary>
-   public bool Enabled { get; set; }
+   public bool Enabled { get; set; } = true;
 }

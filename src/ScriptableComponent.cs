@@ -1,7 +1,7 @@
 namespace Akytos;
 
 /// <summary>
-/// Wraps a behavior for the registry; Enabled starts true and gates only OnUpdate in ScriptSystem.
+/// Wraps a behavior for the registry; Enabled is the behavior's own flag and gates only OnUpdate in ScriptSystem.
 /// </summary>
 internal class ScriptableComponent : IComponent {
    public ScriptableComponent(GameBehavior gameBehavior) {
@@ -9,5 +9,5 @@ internal class ScriptableComponent : IComponent {
    }
 
    public GameBehavior GameBehavior { get; }
-   public bool Enabled { get; set; } = true;
+   public bool Enabled { get => this.GameBehavior.Enabled; set => this.GameBehavior.Enabled = value; }
 }

@@ -92,12 +92,15 @@ namespace Akytos.Tests
                 scene.AddSystem<ScriptSystem>();
                 var player = scene.CreateGameObject("Player");
                 var behavior = player.AddBehavior<RecordingBehavior>(log);
+                scene.CreateGameObject("Enemy").AddBehavior<RecordingBehavior>(log);
 
                 scene.Begin();
                 scene.OnUpdate(default);
+                behavior.Enabled = false;
+                scene.OnUpdate(default);
                 scene.End();
 
-                Assert.Equal(new[] { "create", "update Player", "destroy" }, log);
+                Assert.Equal(new[] { "create", "create", "update Player", "update Enemy", "update Enemy", "destroy", "destroy" }, log);
                 Assert.Same(player.GetComponent<SpriteRendererComponent>(), behavior.Added);
                 Assert.Throws<InvalidOperationException>(() => behavior.AddBehavior<RecordingBehavior>(log));
             });
