@@ -231,9 +231,12 @@ namespace Akytos
                             }
                             else
                             {
-                                // The last keyframe is active from its timestamp up to Length.
+                                // The last keyframe is active from its timestamp up to Length, and
+                                // on the tick that reaches Length, so one at the clip's end is
+                                // applied before the clip wraps.
                                 currentFrame = clip.CurrentTimeStamp >= frame.TimeStamp &&
-                                               clip.CurrentTimeStamp < clip.Length;
+                                               clip.CurrentTimeStamp < clip.Length ||
+                                               clip.CurrentTimeStamp + step >= clip.Length;
                             }
                             
                             if (currentFrame)

@@ -11,11 +11,7 @@ public class GameBehavior : IGameInstance, IComponent {
    internal GameObject GameObject { get; set; }
    public virtual void OnCreate() { }
    public virtual void OnDestroy() { }
-   /// <summary>
-   /// This method is non-virtual and empty, so a subclass method with this name hides it instead of
-   /// overriding it.
-   /// </summary>
-   public void OnEvent(Event e) { }
+   public virtual void OnEvent(Event e) { }
    public virtual void OnUpdate(Timestep step) { }
 
    #region GameObject Methods

@@ -79,5 +79,6 @@ internal class LayerStack : ILayerStack, IEnumerable<ILayer> {
       // Every layer gets OnDetach before the list is emptied.
       foreach (ILayer layer in layers) layer.OnDetach();
       layers.Clear();
+      iterator = 0;
    }
 }

@@ -96,10 +96,16 @@ namespace Akytos.Tests
             clip.AddKeyFrame(target, 0.1f, nameof(Transform2DComponent.Rotation), 5f);
             clip.AddKeyFrame(target, 0.3f, nameof(Transform2DComponent.Rotation), 9f);
 
-            var samples = Play(_ => clip, () => target.Rotation, 0.3f);
+            var samples = Play(_ => clip, () => target.Rotation, 0.5f);
 
             Assert.Equal(0.3f, clip.Length);
-            Assert.All(samples, s => Assert.Equal(s.time < 0.1f ? 0f : 5f, s.value));
+            // The last keyframe, at the clip's end, is applied on the tick that wraps the clip to 0.
+            for (int i = 0; i < samples.Count - 1; i++)
+            {
+                bool wraps = samples[i + 1].time == 0;
+                Assert.Equal(wraps ? 9f : samples[i].time < 0.1f ? 0f : 5f, samples[i].value);
+            }
+            Assert.Contains(samples, s => s.value == 9f);
         }
 
         [Fact]

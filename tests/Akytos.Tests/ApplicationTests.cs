@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 using Akytos.Events;
 using LightInject;
 using Xunit;
@@ -55,6 +58,41 @@ namespace Akytos.Tests
             app.Run();
 
             Assert.InRange(frames, 2, 20);
+        }
+
+        [Fact]
+        public unsafe void AMinimizedWindowPausesTheLayersUntilItIsRestored()
+        {
+            int frames = 0;
+            int framesWhileMinimized = -1;
+            var app = new TestApplication
+            {
+                Update = (layer, _) =>
+                {
+                    if (++frames == 3) Application.Instance.Close();
+                    if (frames != 2) return;
+                    // GLFW reports a minimized window as a zero size, which X without a window
+                    // manager never does, so the window's callback is handed that size directly.
+                    var window = Application.Instance.Window;
+                    var callback = (Delegate)window.GetType()
+                        .GetField("eventCallback", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+                    callback.DynamicInvoke(new WindowResizeEvent(0, 0));
+                    IntPtr id = glfwGetX11Window((IntPtr)window.Handle);
+                    Task.Run(() =>
+                    {
+                        Thread.Sleep(300);
+                        framesWhileMinimized = frames;
+                        TestApplication.XdoTool($"windowsize {id} 300 200");
+                        Thread.Sleep(3000);
+                        if (frames == 2) Application.Instance.Close();
+                    });
+                }
+            };
+
+            app.Run();
+
+            Assert.Equal(2, framesWhileMinimized);
+            Assert.Equal(3, frames);
         }
 
         [Fact]

@@ -98,9 +98,10 @@ namespace Akytos.Tests
                 scene.OnUpdate(default);
                 behavior.Enabled = false;
                 scene.OnUpdate(default);
+                ((IGameInstance)behavior).OnEvent(new WindowCloseEvent());
                 scene.End();
 
-                Assert.Equal(new[] { "create", "create", "update Player", "update Enemy", "update Enemy", "destroy", "destroy" }, log);
+                Assert.Equal(new[] { "create", "create", "update Player", "update Enemy", "update Enemy", "event WindowClose", "destroy", "destroy" }, log);
                 Assert.Same(player.GetComponent<SpriteRendererComponent>(), behavior.Added);
                 Assert.Throws<InvalidOperationException>(() => behavior.AddBehavior<RecordingBehavior>(log));
             });
@@ -157,6 +158,7 @@ namespace Akytos.Tests
             public override void OnUpdate(Timestep step) =>
                 this.log.Add("update " + GetComponent<NameComponent>().Name);
 
+            public override void OnEvent(Event e) => this.log.Add("event " + e.EventType);
             public override void OnDestroy() => this.log.Add("destroy");
         }
     }
