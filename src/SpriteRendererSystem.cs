@@ -28,11 +28,12 @@ public class SpriteRendererSystem : SystemBase {
 
    /// <summary>
    /// Matches the cached camera's width-to-height ratio to the window, e.g. 1280x720 gives about
-   /// 1.78.
+   /// 1.78. Before the first update the scene's camera is looked up here; with none, nothing changes.
    /// </summary>
    private bool OnWindowResize(WindowResizeEvent e) {
       float aspectRatio = (float)e.Width / e.Height;
-      this.currentCamera.SetProjectionMatrix(aspectRatio);
+      this.currentCamera ??= Registry.GetComponentsOfType<OrtographicCameraComponent>().FirstOrDefault()?.Camera;
+      this.currentCamera?.SetProjectionMatrix(aspectRatio);
       return false;
    }
 

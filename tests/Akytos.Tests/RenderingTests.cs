@@ -171,6 +171,25 @@ public class RenderingTests
         Assert.Equal(0.5f, after.M22, 4); // 1 / zoom
     }
 
+    [Fact]
+    public void ResizeBeforeTheSpriteSystemsFirstUpdateReachesTheCameraOrNothing()
+    {
+        var camera = new OrtographicCamera(320f / 240f, 2);
+        Exception thrown = null;
+        RunOnce(layer =>
+        {
+            var scenes = layer.Services.GetInstance<ISceneManager>();
+            Scene empty = scenes.CreateScene("No camera"), scene = scenes.CreateScene("Camera");
+            empty.AddSystem<SpriteRendererSystem>();
+            scene.AddSystem<SpriteRendererSystem>();
+            scene.CreateGameObject("Camera").AddComponent<OrtographicCameraComponent>(camera);
+            var resize = new WindowResizeEvent(400, 200);
+            thrown = Record.Exception(() => { empty.OnEvent(resize); scene.OnEvent(resize); });
+        });
+        Assert.Null(thrown);
+        Assert.Equal(2f, camera.ViewProjectionMatrix.M22 / camera.ViewProjectionMatrix.M11, 4);
+    }
+
     // ---- Shaders ----
 
     [Fact]
