@@ -22,6 +22,8 @@ public class OrtographicCameraController {
    /// x -1.33..1.33 and y -1..1.
    /// </summary>
    private bool OnWindowResize(WindowResizeEvent e) {
+      // A minimized window reports a zero size; the projection is kept until the restore's resize.
+      if (e.Width == 0 || e.Height == 0) return false;
       float aspectRatio = (float)e.Width / e.Height;
       this.Camera.SetProjectionMatrix(-aspectRatio * this.zoomLevel, aspectRatio * (this.zoomLevel), -this.zoomLevel, (this.zoomLevel));
 

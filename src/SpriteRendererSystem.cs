@@ -31,6 +31,8 @@ public class SpriteRendererSystem : SystemBase {
    /// 1.78. Before the first update the scene's camera is looked up here; with none, nothing changes.
    /// </summary>
    private bool OnWindowResize(WindowResizeEvent e) {
+      // A minimized window reports a zero size; the projection is kept until the restore's resize.
+      if (e.Width == 0 || e.Height == 0) return false;
       float aspectRatio = (float)e.Width / e.Height;
       this.currentCamera ??= Registry.GetComponentsOfType<OrtographicCameraComponent>().FirstOrDefault()?.Camera;
       this.currentCamera?.SetProjectionMatrix(aspectRatio);
