@@ -23,7 +23,7 @@ namespace Akytos.OpenGL
         /// </summary>
         public unsafe OpenGLTexture2D(string path) : base(Path.GetFileNameWithoutExtension(path))
         {
-            var image = new Bitmap(FileUtils.GetExecutingPath(path));
+            using var image = new Bitmap(FileUtils.GetExecutingPath(path));
             this.Width = image.Width;
             this.Height = image.Height;
             var rectangle = new Rectangle(0, 0, image.Width, image.Height);
@@ -73,6 +73,7 @@ namespace Akytos.OpenGL
                 this.dataFormat, GLEnum.UnsignedByte, (void*) 0);
             gl.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, (uint) this.Width, (uint) this.Height, this.dataFormat,
                 GLEnum.UnsignedByte, (void*) bmpdata.Scan0);
+            image.UnlockBits(bmpdata);
             gl.GenerateMipmap(TextureTarget.Texture2D);
 
             gl.BindTexture(TextureTarget.Texture2D, 0);
