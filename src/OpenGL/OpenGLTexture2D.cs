@@ -127,14 +127,22 @@ namespace Akytos.OpenGL
             gl.BindTexture(TextureTarget.Texture2D, this.textureID);
         }
 
+        /// <summary>
+        /// Fills every texel with data, one pixel packed as 0xAARRGGBB.
+        /// </summary>
         public override unsafe void SetData(uint data, int size)
         {
+            var pixels = new uint[this.Width * this.Height];
+            System.Array.Fill(pixels, data);
             var gl = GL.GetApi(Glfw.GetApi().GetProcAddress);
             gl.BindTexture(TextureTarget.Texture2D, this.textureID);
             gl.TexImage2D(TextureTarget.Texture2D, 0, this.internalFormat, (uint) this.Width, (uint) this.Height, 0,
                 this.dataFormat, GLEnum.UnsignedByte, null);
-            gl.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, (uint) this.Width, (uint) this.Height, this.dataFormat,
-                GLEnum.UnsignedByte, &data);
+            fixed (uint* pixelData = pixels)
+            {
+                gl.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, (uint) this.Width, (uint) this.Height, this.dataFormat,
+                    GLEnum.UnsignedByte, pixelData);
+            }
             gl.GenerateMipmap(TextureTarget.Texture2D);
 
             gl.BindTexture(TextureTarget.Texture2D, 0);

@@ -65,6 +65,20 @@ public class RenderingTests
         AssertPixels(seen, Pixel.Red, Pixel.Red, Pixel.Blue);
     }
 
+    [Fact]
+    public void SetDataFillsEveryTexelOfALargerTexture()
+    {
+        Pixel[] seen = Draw((scene, assets, _) =>
+            {
+                Texture2D texture = assets.CreateTexture2D("lime", 2, 2);
+                texture.PixelsPerUnit = 1;
+                texture.SetData(0xff00ff00, sizeof(uint));
+                AddSprite(scene, texture.CreateSprite(), 0, 0);
+            },
+            (-0.5f, 0.5f), (0.5f, 0.5f), (-0.5f, -0.5f), (0.5f, -0.5f));
+        AssertPixels(seen, Pixel.Lime, Pixel.Lime, Pixel.Lime, Pixel.Lime);
+    }
+
     // ---- Statistics ----
 
     [Fact]
