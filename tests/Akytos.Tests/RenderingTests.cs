@@ -16,11 +16,14 @@ public class RenderingTests
 
     // ---- Sprites ----
 
-    [Fact]
-    public void TexturedSpriteFrom32BitPngShowsItsTexelsInPlace()
+    [Theory]
+    [InlineData("assets/quad.png")] // 32-bit with alpha
+    [InlineData("assets/quad32.bmp")] // 32-bit RGB, no alpha
+    [InlineData("assets/quad24.bmp")] // 24-bit, rows padded to 8 bytes
+    public void TexturedSpriteShowsItsTexelsInPlace(string path)
     {
-        // quad.png is 2x2 RGBA, red and lime over blue and yellow; at 1 pixel per unit, 2x2 units.
-        Pixel[] seen = Draw((scene, assets, _) => AddSprite(scene, Load(assets, "assets/quad.png", 1), -1, 0.5f),
+        // Each image is 2x2, red and lime over blue and yellow; at 1 pixel per unit, 2x2 units.
+        Pixel[] seen = Draw((scene, assets, _) => AddSprite(scene, Load(assets, path, 1), -1, 0.5f),
             (-1.5f, 1), (-0.5f, 1), (-1.5f, 0), (-0.5f, 0), (0.5f, 0.5f));
         AssertPixels(seen, Pixel.Red, Pixel.Lime, Pixel.Blue, Pixel.Yellow, Background);
     }
