@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Silk.NET.GLFW;
 using Silk.NET.OpenGL;
 
@@ -56,16 +57,21 @@ namespace Akytos.OpenGL
             gl.BindVertexArray(this.rendererID);
             vertexBuffer.Bind();
 
-            uint index = 0;
+            uint index = (uint) this.VertexBuffers.Sum(buffer => buffer.Layout.Elements.Count);
             var layout = vertexBuffer.Layout;
-            // Attribute locations follow the layout order, starting at 0. The offset is passed as
-            // a byte offset into the bound buffer.
+            // Attribute locations follow the layout order, starting after those of the buffers
+            // added before. The offset is passed as a byte offset into the bound buffer. Integer
+            // types reach the shader as integers, not converted to floats.
             foreach (var element in layout)
             {
                 gl.EnableVertexAttribArray((uint) index);
 
-                gl.VertexAttribPointer((uint) index, element.ComponentCount, element.Type.ToGLType(), element.Normalized,
-                    (uint) layout.Stride, (void*) (nint) element.Offset);
+                if (element.Type.ToGLType() == GLEnum.Int)
+                    gl.VertexAttribIPointer((uint) index, element.ComponentCount, GLEnum.Int, (uint) layout.Stride,
+                        (void*) (nint) element.Offset);
+                else
+                    gl.VertexAttribPointer((uint) index, element.ComponentCount, element.Type.ToGLType(), element.Normalized,
+                        (uint) layout.Stride, (void*) (nint) element.Offset);
                 index++;
             }
 

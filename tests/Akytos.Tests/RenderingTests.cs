@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Numerics;
 using Akytos.Events;
@@ -284,6 +285,31 @@ public class RenderingTests
         AssertPixels(seen, Pixel.Blue);
     }
 
+    // ---- Vertex arrays and finalizers ----
+
+    [Fact]
+    public unsafe void SecondVertexBufferTakesTheNextLocationAndKeepsItsIntegers()
+    {
+        Pixel[] seen = new Pixel[1];
+        RunOnce(layer =>
+        {
+            var assets = layer.Services.GetInstance<IAssetFactory>();
+            VertexArray array = assets.CreateVertexArray();
+            float[] corners = { -1, -1, 0, -1, 0, 1, -1, 1 }; // the window's left half
+            array.AddVertexBuffer(assets.CreateVertexBuffer(corners, sizeof(float) * 8, Layout(ShaderDataType.Float2)));
+            VertexBuffer values = assets.CreateVertexBuffer(sizeof(int) * 4, Layout(ShaderDataType.Int));
+            int[] sevens = { 7, 7, 7, 7 };
+            fixed (int* data = sevens) values.SetData(data, sizeof(int) * 4);
+            array.AddVertexBuffer(values);
+            array.IndexBuffer = assets.CreateIndexBuffer(new uint[] { 0, 1, 2, 2, 3, 0 }, 6);
+            ClearTo(layer, Color.Blue);
+            assets.CreateShader("assets/shaders/IntValue.glsl").Bind();
+            layer.Services.GetInstance<IRenderApi>().DrawIndexed(array);
+            seen[0] = TestApplication.ReadPixel(80, 120);
+        });
+        AssertPixels(seen, Pixel.Red);
+    }
+
     // ---- Helpers ----
 
     // A scene as a game layer builds it, drawn each Update; probe runs after OnUpdate until it returns true.
@@ -353,6 +379,8 @@ public class RenderingTests
         api.SetClearColor(color);
         api.Clear();
     }
+
+    private static BufferLayout Layout(ShaderDataType type) => new(new List<BufferElement> { new(type, "a_Value") });
 
     private static Pixel[] Read(params (float x, float y)[] points) =>
         Array.ConvertAll(points, p => TestApplication.ReadPixel((int)(160 + 60 * p.x), (int)(120 - 60 * p.y)));
