@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Numerics;
+using System.Runtime.CompilerServices;
 using Akytos.Events;
 using LightInject;
 using Xunit;
@@ -310,6 +311,19 @@ public class RenderingTests
         AssertPixels(seen, Pixel.Red);
     }
 
+    [Fact]
+    public void GpuObjectsTheGameDropsAreFinalizedOffTheContextsThreadWithoutACrash()
+    {
+        WeakReference[] dropped = null;
+        RunOnce(layer =>
+        {
+            dropped = CreateAndDrop(layer.Services.GetInstance<IAssetFactory>());
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        });
+        Assert.All(dropped, reference => Assert.False(reference.IsAlive));
+    }
+
     // ---- Helpers ----
 
     // A scene as a game layer builds it, drawn each Update; probe runs after OnUpdate until it returns true.
@@ -381,6 +395,13 @@ public class RenderingTests
     }
 
     private static BufferLayout Layout(ShaderDataType type) => new(new List<BufferElement> { new(type, "a_Value") });
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static WeakReference[] CreateAndDrop(IAssetFactory assets) => new WeakReference[]
+    {
+        new(assets.CreateVertexArray()), new(assets.CreateVertexBuffer(16, Layout(ShaderDataType.Float4))),
+        new(assets.CreateIndexBuffer(new uint[] { 0 }, 1)), new(assets.CreateTexture2D("dropped", 1, 1))
+    };
 
     private static Pixel[] Read(params (float x, float y)[] points) =>
         Array.ConvertAll(points, p => TestApplication.ReadPixel((int)(160 + 60 * p.x), (int)(120 - 60 * p.y)));
