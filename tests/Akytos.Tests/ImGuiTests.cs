@@ -137,6 +137,40 @@ namespace Akytos.Tests
         }
 
         [ImGuiFact]
+        public unsafe void ViewportWindowIsClearedAndDrawnOncePerFrame()
+        {
+            // A see-through window outside the main window: its viewport must be cleared to black,
+            // then get the half-white rectangle once (128); drawn twice it would be 192, and
+            // never cleared it would pile up to 255.
+            var seen = new List<int>();
+            var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 12 };
+            app.Attach = _ => DisableIniFile();
+            app.ImGuiDraw = _ =>
+            {
+                ImGui.SetNextWindowPos(ImGui.GetMainViewport().Pos + new Vector2(400, 20));
+                ImGui.SetNextWindowSize(new Vector2(120, 80));
+                ImGui.Begin("Clear", ImGuiWindowFlags.NoDecoration | ImGuiWindowFlags.NoBackground);
+                var p = ImGui.GetWindowPos();
+                ImGui.GetWindowDrawList().AddRectFilled(p + new Vector2(10, 10), p + new Vector2(110, 70), 0x80FFFFFF);
+                ImGui.End();
+            };
+            app.Update = (layer, _) =>
+            {
+                var platformIo = ImGui.GetPlatformIO();
+                if (layer.Frame < 4 || platformIo.Viewports.Size < 2) return;
+                var glfw = Silk.NET.GLFW.Glfw.GetApi();
+                glfw.MakeContextCurrent((Silk.NET.GLFW.WindowHandle*) platformIo.Viewports[1].PlatformHandle);
+                seen.Add(TestApplication.ReadPixel(60, 40).R);
+                glfw.MakeContextCurrent((Silk.NET.GLFW.WindowHandle*) Application.Instance.Window.Handle);
+            };
+
+            app.Run();
+
+            Assert.NotEmpty(seen);
+            Assert.All(seen, r => Assert.InRange(r, 120, 136));
+        }
+
+        [ImGuiFact]
         public void DetachDestroysTheContextSoAnotherApplicationCanRun()
         {
             int drawn = 0;
