@@ -652,12 +652,13 @@ namespace Akytos.OpenGL
             // produced the event.
             prevUserCallbackKey?.Invoke(this.window, key, scanCode, state, mods);
             var io = ImGui.GetIO();
-            // Repeat events leave KeysDown unchanged, so a held key stays down.
-            if (state == InputAction.Press)
+            // Repeat events leave KeysDown unchanged, so a held key stays down. A key GLFW cannot
+            // map comes as Unknown (-1), which has no slot in KeysDown.
+            if (state == InputAction.Press && key != Keys.Unknown)
             {
                 io.KeysDown[(int) key] = true;
             }
-            else if (state == InputAction.Release)
+            else if (state == InputAction.Release && key != Keys.Unknown)
             {
                 io.KeysDown[(int) key] = false;
             }
@@ -686,8 +687,8 @@ namespace Akytos.OpenGL
             prevUserCallbackMouseButton?.Invoke(this.window, button, state, modifiers);
 
             // Only presses are latched here. A press and release within the same frame still
-            // leaves the flag set.
-            if (state == InputAction.Press)
+            // leaves the flag set. GLFW's buttons past ImGui's five have no slot.
+            if (state == InputAction.Press && (int) button < mouseJustPressed.Length)
             {
                 mouseJustPressed[(int) button] = true;
             }

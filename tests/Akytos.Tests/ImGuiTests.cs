@@ -171,6 +171,32 @@ namespace Akytos.Tests
         }
 
         [ImGuiFact]
+        public void KeysAndButtonsImGuiHasNoSlotForStillReachTheLayers()
+        {
+            // GLFW reports a key it cannot map (the mute key here) as -1, and X button 10 (the
+            // last Xvfb has) as its button 5; ImGui keeps neither, and neither may stop the app.
+            var seen = new List<string>();
+            string error = null;
+            var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 20 };
+            app.Attach = _ => DisableIniFile();
+            app.Update = (layer, _) =>
+            {
+                if (layer.Frame == 3)
+                    error = TestApplication.XdoTool("mousemove --sync 200 150 key XF86AudioMute click 10");
+            };
+            app.Event = (layer, e) =>
+            {
+                if (e is KeyPressedEvent k) seen.Add("key " + (int) k.KeyCode);
+                if (e is MouseButtonPressedEvent b) seen.Add("button " + (int) b.MouseButton);
+            };
+
+            app.Run();
+
+            Assert.Null(error);
+            Assert.Equal(new[] { "key -1", "button 5" }, seen);
+        }
+
+        [ImGuiFact]
         public void DetachDestroysTheContextSoAnotherApplicationCanRun()
         {
             int drawn = 0;
