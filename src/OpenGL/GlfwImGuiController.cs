@@ -399,7 +399,7 @@ namespace Akytos.OpenGL
                 IgnoreWindowPosEventFrame = -1,
                 IgnoreWindowSizeEventFrame = -1
             };
-            // The GCHandle keeps the boxed data reachable while ImGui holds only its IntPtr.
+            // The GCHandle keeps the data reachable while ImGui holds only its IntPtr.
             var pointer = GCHandle.ToIntPtr(GCHandle.Alloc(data));
             mainViewport.PlatformUserData = pointer;
             mainViewport.PlatformHandle = (IntPtr) window;
@@ -410,7 +410,7 @@ namespace Akytos.OpenGL
         /// </summary>
         private unsafe void CreateWindow(ImGuiViewportPtr viewport)
         {
-            var data = default(ImGuiViewportDataGlfw);
+            var data = new ImGuiViewportDataGlfw();
 
             // New windows start hidden and unfocused so they do not take focus. ImGui shows them
             // later through ShowWindow.
@@ -753,10 +753,10 @@ namespace Akytos.OpenGL
         #region Nested type: ImGuiViewportDataGlfw
 
         /// <summary>
-        /// Per-viewport platform data. It is boxed behind a GCHandle whose IntPtr is stored in
-        /// PlatformUserData.
+        /// Per-viewport platform data. It is held by a GCHandle whose IntPtr is stored in
+        /// PlatformUserData, and a class, so what SetWindowPos and SetWindowSize record is kept.
         /// </summary>
-        private struct ImGuiViewportDataGlfw
+        private class ImGuiViewportDataGlfw
         {
             public unsafe WindowHandle* Window { get; set; }
             public bool WindowOwned { get; set; }
