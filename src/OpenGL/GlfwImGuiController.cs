@@ -466,7 +466,9 @@ namespace Akytos.OpenGL
             }
 
             data.Window = null;
-            // Both pointers are zeroed, so later callbacks for this viewport return early.
+            // The handle is freed and both pointers are zeroed, so later callbacks for this
+            // viewport return early.
+            GCHandle.FromIntPtr(viewport.PlatformUserData).Free();
             viewport.PlatformUserData = viewport.PlatformHandle = IntPtr.Zero;
         }
 
