@@ -98,6 +98,7 @@ namespace Akytos.OpenGL
             {
                 glfw.SetMouseButtonCallback(window, prevUserCallbackMouseButton);
                 glfw.SetScrollCallback(window, prevUserCallbackScroll);
+                glfw.SetCursorPosCallback(window, prevUserCallbackCursorPos);
                 glfw.SetKeyCallback(window, prevUserCallbackKey);
                 glfw.SetCharCallback(window, prevUserCallbackChar);
                 installedCallbacks = false;
