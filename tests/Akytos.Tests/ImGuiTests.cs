@@ -141,7 +141,8 @@ namespace Akytos.Tests
         {
             // A see-through window outside the main window: its viewport must be cleared to black,
             // then get the half-white rectangle once (128); drawn twice it would be 192, and
-            // never cleared it would pile up to 255.
+            // never cleared it would pile up to 255. It is read at the next frame's start from the
+            // back buffer, which Mesa keeps across the swap.
             var seen = new List<int>();
             var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 12 };
             app.Attach = _ => DisableIniFile();
