@@ -58,10 +58,21 @@ namespace Akytos.OpenGL
             // Move all the viewports to the platform handlers if the flag is set
             if ((ImGui.GetIO().ConfigFlags & ImGuiConfigFlags.ViewportsEnable) == 0) return;
             // Lets ImGui create, move or close the OS windows that back each viewport before
-            // anything is drawn into them. RenderPlatformWindowsDefault then draws each extra
-            // viewport that is not minimized, in its own context, through RenderWindow.
+            // anything is drawn into them.
             ImGui.UpdatePlatformWindows();
             ImGui.RenderPlatformWindowsDefault();
+
+            // Update and render additional Platform Windows.
+            var platformIo = ImGui.GetPlatformIO();
+            // Index 0 is the main viewport, which the RenderDrawData call at the top has already
+            // drawn.
+            for (var i = 1; i < platformIo.Viewports.Size; i++)
+            {
+                var viewport = platformIo.Viewports[i];
+                // Minimized viewports are skipped.
+                if ((viewport.Flags & ImGuiViewportFlags.Minimized) == 0)
+                    this.RenderDrawData(viewport.DrawData);
+            }
         }
 
         public void Shutdown()

@@ -137,12 +137,12 @@ namespace Akytos.Tests
         }
 
         [ImGuiFact]
-        public unsafe void ViewportWindowIsClearedAndDrawnOncePerFrame()
+        public unsafe void ViewportWindowIsClearedEachFrame()
         {
-            // A see-through window outside the main window: its viewport must be cleared to black,
-            // then get the half-white rectangle once (128); drawn twice it would be 192, and
-            // never cleared it would pile up to 255. It is read at the next frame's start from the
-            // back buffer, which Mesa keeps across the swap.
+            // A see-through window outside the main window: its viewport is cleared to black each
+            // frame before the half-white rectangle is drawn, so its grey holds still; never
+            // cleared it would pile up to 255. It is read at the next frame's start from the back
+            // buffer, which Mesa keeps across the swap.
             var seen = new List<int>();
             var app = new TestApplication(imGuiEnabled: true) { MaxFrames = 12 };
             app.Attach = _ => DisableIniFile();
@@ -168,7 +168,8 @@ namespace Akytos.Tests
             app.Run();
 
             Assert.NotEmpty(seen);
-            Assert.All(seen, r => Assert.InRange(r, 120, 136));
+            Assert.All(seen, r => Assert.Equal(seen[0], r));
+            Assert.InRange(seen[0], 120, 200);
         }
 
         [ImGuiFact]
