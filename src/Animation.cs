@@ -156,15 +156,15 @@ namespace Akytos
             {
                 if (Activator.CreateInstance(interpolatorType) is not IInterpolator instance) continue;
                 
-                // 'Returns' the Type parameter of the interpolator (e.g. IInterpolator<TypeToInterpolate>)
-                var interpolatorType2 = instance.GetType()
+                // The type the interpolator works on (e.g. float for IInterpolator<float>)
+                var interpolatedType = instance.GetType()
                     .GetInterfaces()
                     .FirstOrDefault(i => i.IsGenericType)
                     .GetGenericArguments()[0];
                     
                 // Keyed by the generic argument of the first generic interface. Two interpolators
                 // for the same type make Add throw.
-                interpolators.Add(interpolatorType2, instance);
+                interpolators.Add(interpolatedType, instance);
             }
         }
         
@@ -195,9 +195,9 @@ namespace Akytos
                     component.PreviousAnimation = clip;
                 }
 
-                foreach (var targetGameObject in clip.AnimationLanes.Keys)
+                foreach (var target in clip.AnimationLanes.Keys)
                 {
-                    var propertyLanes = clip.AnimationLanes[targetGameObject];
+                    var propertyLanes = clip.AnimationLanes[target];
 
                     foreach (var propertyName in propertyLanes.Keys)
                     {
@@ -250,14 +250,14 @@ namespace Akytos
                                         clip.CurrentTimeStamp
                                     );
 
-                                    animLane.PropertyHandle.SetValue(targetGameObject, interpolatedValue);
+                                    animLane.PropertyHandle.SetValue(target, interpolatedValue);
                                 }
 
                                 // The interpolated value is written first. On the first active
                                 // tick the exact keyframe value then overrides it.
                                 if (!frame.PlayedThisFrame)
                                 {
-                                    animLane.PropertyHandle.SetValue(targetGameObject, frame.Value);
+                                    animLane.PropertyHandle.SetValue(target, frame.Value);
                                     frame.PlayedThisFrame = true;
                                 }
                             }

@@ -92,8 +92,8 @@ namespace Akytos
         public GameObject CreateGameObject(string name)
         {
             // Every game object always gets a NameComponent and a default Transform2DComponent.
-            var newId = context.Registry.CreateEntity();
-            var go = new GameObject(newId, context.Registry);
+            var entity = context.Registry.CreateEntity();
+            var go = new GameObject(entity, context.Registry);
 
             go.AddComponent<NameComponent>(name);
             go.AddComponent<Transform2DComponent>();

@@ -24,15 +24,14 @@ public abstract class Texture2D : Texture {
          return null;
       }
 
-      int clampHeight = Height / height;
-      int clampWidth = Width / width;
-      Sprite[] createdSprites = new Sprite[clampHeight * clampWidth];
+      int rows = Height / height;
+      int columns = Width / width;
+      Sprite[] createdSprites = new Sprite[rows * columns];
 
       int currentSpriteIndex = 0;
-      for (int y = 0; y < clampHeight; y++)
-         for (int x = 0; x < clampWidth; x++) {
-            Sprite newSprite = CreateSprite(x * width, y * height, width, height);
-            createdSprites[currentSpriteIndex] = newSprite;
+      for (int y = 0; y < rows; y++)
+         for (int x = 0; x < columns; x++) {
+            createdSprites[currentSpriteIndex] = CreateSprite(x * width, y * height, width, height);
             ++currentSpriteIndex;
          }
 
