@@ -23,25 +23,25 @@ namespace Akytos
             // The calling assembly is captured in each public method. From inside PrintLog it
             // would always be this assembly.
             var sender = Assembly.GetCallingAssembly().ToString();
-            PrintLog(ConsoleColor.White, LogLevel.Trace, sender, message, args);
+            PrintLog(TraceColor, LogLevel.Trace, sender, message, args);
         }
 
         public static void LogInfo(string message, params object[] args)
         {
             var sender = Assembly.GetCallingAssembly().FullName;
-            PrintLog(ConsoleColor.Green, LogLevel.Info, sender, message, args);
+            PrintLog(InfoColor, LogLevel.Info, sender, message, args);
         }
 
         public static void LogWarning(string message, params object[] args)
         {
             var sender = Assembly.GetCallingAssembly().FullName;
-            PrintLog(ConsoleColor.Yellow, LogLevel.Warn, sender, message, args);
+            PrintLog(WarnColor, LogLevel.Warn, sender, message, args);
         }
 
         public static void LogError(string message, params object[] args)
         {
             var sender = Assembly.GetCallingAssembly().FullName;
-            PrintLog(ConsoleColor.Red, LogLevel.Error, sender, message, args);
+            PrintLog(ErrorColor, LogLevel.Error, sender, message, args);
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Akytos
             if (value) return;
 
             var sender = Assembly.GetCallingAssembly().FullName;
-            PrintLog(ConsoleColor.Red, LogLevel.Error, sender, message);
+            PrintLog(ErrorColor, LogLevel.Error, sender, message);
         }
 
         private static void PrintLog(ConsoleColor color, LogLevel logLevel, string sender, string message, params object[] args)
