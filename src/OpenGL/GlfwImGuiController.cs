@@ -104,7 +104,7 @@ namespace Akytos.OpenGL
                 installedCallbacks = false;
             }
 
-            for (var i = 0; i < 9; i++)
+            for (var i = 0; i < mouseCursors.Length; i++)
             {
                 glfw.DestroyCursor(mouseCursors[i]);
                 mouseCursors[i] = null;
@@ -125,7 +125,7 @@ namespace Akytos.OpenGL
         /// </summary>
         public unsafe void Initialize(WindowHandle* window, bool installCallbacks, GlfwClientApi clientApi)
         {
-            mouseJustPressed = new bool[5];
+            mouseJustPressed = new bool[(int) ImGuiMouseButton.COUNT];
             this.installCallbacks = installCallbacks;
             this.window = window;
             time = 0.0;
@@ -169,7 +169,7 @@ namespace Akytos.OpenGL
             var oldCallback = glfw.SetErrorCallback(null);
             // Nine slots, indexed by ImGuiMouseCursor. UpdateMouseCursor falls back to the Arrow
             // slot for any slot left null.
-            mouseCursors = new Cursor*[9];
+            mouseCursors = new Cursor*[(int) ImGuiMouseCursor.COUNT];
             mouseCursors[(int) ImGuiMouseCursor.Arrow] =
                 glfw.CreateStandardCursor(CursorShape.Arrow);
             mouseCursors[(int) ImGuiMouseCursor.TextInput] =
@@ -401,8 +401,7 @@ namespace Akytos.OpenGL
                 IgnoreWindowSizeEventFrame = -1
             };
             // The GCHandle keeps the data reachable while ImGui holds only its IntPtr.
-            var pointer = GCHandle.ToIntPtr(GCHandle.Alloc(data));
-            mainViewport.PlatformUserData = pointer;
+            mainViewport.PlatformUserData = GCHandle.ToIntPtr(GCHandle.Alloc(data));
             mainViewport.PlatformHandle = (IntPtr) window;
         }
 
@@ -430,8 +429,7 @@ namespace Akytos.OpenGL
             viewport.PlatformHandle = (IntPtr) data.Window;
             data.IgnoreWindowPosEventFrame = -1;
             data.IgnoreWindowSizeEventFrame = -1;
-            var pointer = GCHandle.ToIntPtr(GCHandle.Alloc(data));
-            viewport.PlatformUserData = pointer;
+            viewport.PlatformUserData = GCHandle.ToIntPtr(GCHandle.Alloc(data));
 
             glfw.SetWindowPos(data.Window, (int) viewport.Pos.X, (int) viewport.Pos.Y);
 
@@ -492,9 +490,7 @@ namespace Akytos.OpenGL
             }
 
             var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
-            var x = 0;
-            var y = 0;
-            glfw.GetWindowPos(data.Window, out x, out y);
+            glfw.GetWindowPos(data.Window, out var x, out var y);
             *outPos = new Vector2(x, y);
         }
 
@@ -505,15 +501,13 @@ namespace Akytos.OpenGL
                 return;
             }
 
-            var pointer = viewport.PlatformUserData;
-            var handle = GCHandle.FromIntPtr(pointer);
-            var data = (ImGuiViewportDataGlfw) handle.Target;
+            var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
             // Records the frame in which ImGui itself moved the window.
             data.IgnoreWindowPosEventFrame = ImGui.GetFrameCount();
             glfw.SetWindowPos(data.Window, (int) pos.X, (int) pos.Y);
         }
 
-        private unsafe void GetWindowSize(ImGuiViewportPtr viewport, Vector2* outPos)
+        private unsafe void GetWindowSize(ImGuiViewportPtr viewport, Vector2* outSize)
         {
             if (viewport.PlatformUserData == IntPtr.Zero)
             {
@@ -521,10 +515,8 @@ namespace Akytos.OpenGL
             }
 
             var data = (ImGuiViewportDataGlfw) GCHandle.FromIntPtr(viewport.PlatformUserData).Target;
-            var x = 0;
-            var y = 0;
-            glfw.GetWindowSize(data.Window, out x, out y);
-            *outPos = new Vector2(x, y);
+            glfw.GetWindowSize(data.Window, out var width, out var height);
+            *outSize = new Vector2(width, height);
         }
 
         private unsafe void SetWindowSize(ImGuiViewportPtr viewport, Vector2 size)
