@@ -432,18 +432,12 @@ namespace Akytos.OpenGL
             lastBackup.LastArrayBuffer = this.gl.GetInteger(GetPName.ArrayBufferBinding);
             lastBackup.LastVertexArray = this.gl.GetInteger(GetPName.VertexArrayBinding);
             lastBackup.LastPolygonMode = new int[2];
-            Span<int> polyMode = new(lastBackup.LastPolygonMode);
-            lastBackup.LastPolygonMode = polyMode.ToArray();
 
             lastBackup.LastViewport = new int[4];
-            Span<int> viewport = new(lastBackup.LastViewport);
-            this.gl.GetInteger(GetPName.Viewport, viewport);
-            lastBackup.LastViewport = viewport.ToArray();
+            this.gl.GetInteger(GetPName.Viewport, lastBackup.LastViewport);
 
             lastBackup.LastScissorBox = new int[4];
-            Span<int> lastScissorBox = new(lastBackup.LastScissorBox);
-            this.gl.GetInteger(GetPName.ScissorBox, lastScissorBox);
-            lastBackup.LastScissorBox = lastScissorBox.ToArray();
+            this.gl.GetInteger(GetPName.ScissorBox, lastBackup.LastScissorBox);
             lastBackup.LastBlendSrcRgb = this.gl.GetInteger(GetPName.BlendSrcRgb);
             lastBackup.LastBlendSrcAlpha = this.gl.GetInteger(GetPName.BlendSrcAlpha);
             lastBackup.LastBlendDstRgb = this.gl.GetInteger(GetPName.BlendDstRgb);

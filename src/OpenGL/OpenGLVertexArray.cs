@@ -64,13 +64,13 @@ namespace Akytos.OpenGL
             // types reach the shader as integers, not converted to floats.
             foreach (var element in layout)
             {
-                gl.EnableVertexAttribArray((uint) index);
+                gl.EnableVertexAttribArray(index);
 
                 if (element.Type.ToGLType() == GLEnum.Int)
-                    gl.VertexAttribIPointer((uint) index, element.ComponentCount, GLEnum.Int, (uint) layout.Stride,
+                    gl.VertexAttribIPointer(index, element.ComponentCount, GLEnum.Int, (uint) layout.Stride,
                         (void*) (nint) element.Offset);
                 else
-                    gl.VertexAttribPointer((uint) index, element.ComponentCount, element.Type.ToGLType(), element.Normalized,
+                    gl.VertexAttribPointer(index, element.ComponentCount, element.Type.ToGLType(), element.Normalized,
                         (uint) layout.Stride, (void*) (nint) element.Offset);
                 index++;
             }
