@@ -16,7 +16,7 @@ public class OrtographicCamera : ICamera {
    /// </summary>
    public OrtographicCamera(float aspectRatio, float zoomLevel = 1.0f) {
       this.ZoomLevel = zoomLevel;
-      SetProjectionMatrix(-aspectRatio*zoomLevel, aspectRatio*(zoomLevel), -zoomLevel, (zoomLevel));
+      SetProjectionMatrix(-aspectRatio*zoomLevel, aspectRatio*zoomLevel, -zoomLevel, zoomLevel);
    }
 
    public float Rotation {
@@ -46,7 +46,7 @@ public class OrtographicCamera : ICamera {
    }
 
    public void SetProjectionMatrix(float aspectRatio, float zoomLevel) {
-      SetProjectionMatrix(-aspectRatio*zoomLevel, aspectRatio*(zoomLevel), -zoomLevel, zoomLevel);
+      SetProjectionMatrix(-aspectRatio*zoomLevel, aspectRatio*zoomLevel, -zoomLevel, zoomLevel);
    }
 
    /// <summary>

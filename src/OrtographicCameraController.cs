@@ -25,7 +25,7 @@ public class OrtographicCameraController {
       // A minimized window reports a zero size; the projection is kept until the restore's resize.
       if (e.Width == 0 || e.Height == 0) return false;
       float aspectRatio = (float)e.Width / e.Height;
-      this.Camera.SetProjectionMatrix(-aspectRatio * this.zoomLevel, aspectRatio * (this.zoomLevel), -this.zoomLevel, (this.zoomLevel));
+      this.Camera.SetProjectionMatrix(-aspectRatio * this.zoomLevel, aspectRatio * this.zoomLevel, -this.zoomLevel, this.zoomLevel);
 
 
       return false;

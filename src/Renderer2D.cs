@@ -147,8 +147,7 @@ public class Renderer2D : IRenderer2D {
 
       // Corner i of the positions pairs with UV i, so both arrays must keep the same corner order.
       for (int i = 0; i < 4; i++) {
-         QuadVertex vertex = CreateQuadVertex(i, modifiedTransform, color, textureIndex, texCoords);
-         quadVertices.Add(vertex);
+         quadVertices.Add(CreateQuadVertex(i, modifiedTransform, color, textureIndex, texCoords));
       }
 
       this.quadIndexCount += 6;

@@ -25,8 +25,7 @@ public class ShaderLibrary : IShaderLibrary {
    }
 
    public void Add(IShader shader) {
-      string name = shader.Name;
-      this.shaders.Add(name, shader);
+      this.shaders.Add(shader.Name, shader);
    }
 
    public void Add(string name, IShader shader) {

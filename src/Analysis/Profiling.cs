@@ -49,8 +49,7 @@ public class Timer : IDisposable
     /// </summary>
     public void Dispose()
     {
-        var result = Stop();
-        onStopTimer(result);
+        onStopTimer(Stop());
     }
 
     private ProfileResult Stop()
@@ -58,7 +57,6 @@ public class Timer : IDisposable
         stopwatch.Stop();
         // Converts microseconds to milliseconds, for example 2500 µs gives 2.5 ms.
         float time = stopwatch.ElapsedMicroseconds / 1000f;
-        ProfileResult result = new ProfileResult(name, time);
-        return result;
+        return new ProfileResult(name, time);
     }
 }

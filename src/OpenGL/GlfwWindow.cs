@@ -121,10 +121,9 @@ namespace Akytos.OpenGL
             {
                 // Width and Height are set before dispatch, so handlers read the new size.
                 // Convert.ToUInt32 throws on a negative value.
-                var ev = new WindowResizeEvent(width, height);
                 Width = Convert.ToUInt32(width);
                 Height = Convert.ToUInt32(height);
-                eventCallback?.Invoke(ev);
+                eventCallback?.Invoke(new WindowResizeEvent(width, height));
             };
             glfw.SetWindowSizeCallback(window, windowSizeCallback);
             
@@ -146,8 +145,7 @@ namespace Akytos.OpenGL
             charCallback = (handle, codepoint) =>
             {
                 // The Unicode code point is cast straight to Key.
-                var ev = new KeyTypedEvent((Key)codepoint);
-                eventCallback?.Invoke(ev);
+                eventCallback?.Invoke(new KeyTypedEvent((Key)codepoint));
             };
             glfw.SetCharCallback(window, charCallback);
 
@@ -165,22 +163,19 @@ namespace Akytos.OpenGL
             
             scrollCallback = (handle, x, y) =>
             {
-                var ev = new MouseScrolledEvent((float)x, (float)y);
-                eventCallback?.Invoke(ev);
+                eventCallback?.Invoke(new MouseScrolledEvent((float)x, (float)y));
             };
             glfw.SetScrollCallback(window, scrollCallback);
             
             cursorPosCallback = (handle, x, y) =>
             {
-                var ev = new MouseMovedEvent((float)x, (float)y);
-                eventCallback?.Invoke(ev);
+                eventCallback?.Invoke(new MouseMovedEvent((float)x, (float)y));
             };
             glfw.SetCursorPosCallback(window, cursorPosCallback);
             
             windowCloseCallback = (handle) =>
             {
-                var ev = new WindowCloseEvent();
-                eventCallback?.Invoke(ev);
+                eventCallback?.Invoke(new WindowCloseEvent());
             };
             glfw.SetWindowCloseCallback(window, windowCloseCallback);
         }
